@@ -1,4 +1,3 @@
-using Quasar.GameUtils.Screen;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Sections;
 using Microsoft.Xna.Framework;
@@ -8,10 +7,10 @@ using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar;
 using Quasar.Render;
+using Quasar.Global;
 using Quasar.Render.Passes;
 using Quasar.GameUtils.XBLIG.Scores;
 using Quasar.GameUtils.XBLIG.Avatar;
-using Quasar.Sections;
 using Quasar.GUI;
 using Quasar.Input;
 using FarseerPhysics;
@@ -105,11 +104,10 @@ namespace AvatarPanic
             switch (section.Id)
             {
                 case Sections.MainMenuSection.ID:
-                case Sections.OptionsMenuSection.ID:
+                case Sections.SettingsSection.ID:
                 case Sections.HighScoresSection.ID:
-                case Sections.HelpSection.ID:
-                case Sections.AnimationPlayerSection.ID: break;
-                case Sections.CampaignPlayingSection<Logic.Mode.Campaign.CampaignGameData>.ID: break; //Game-States separat behandeln: Zoom-Effect, Ignoriere um BG in Menus zu verhindern
+                case Sections.HowToPlaySection.ID: break;
+                case Sections.StageSection.ID: break; //Game-States separat behandeln: Zoom-Effect, Ignoriere um BG in Menus zu verhindern
                 case Sections.LoadingSection.ID: break; //Verhindert das Reset der internen States! So bleiben z.B. Animationen im Beginn erhalten
                 case Sections.ExtrasSection.ID:
                 case Sections.HighscoresSelectSection.ID:
@@ -125,8 +123,7 @@ namespace AvatarPanic
         {
             // During play a sign-in change is safe only for a controller that is not in the
             // current setup; if no setup exists, it is treated as unsafe.
-            if (state == Sections.CampaignPlayingSection<Logic.Mode.Campaign.CampaignGameData>.ID ||
-                state == Sections.ArcadePlayingSection<Logic.Mode.Arcade.ArcadeGameData>.ID)
+            if (state == Sections.StageSection.ID)
             {
                 Quasar.GameUtils.Logic.Mode.GameSetup setup = Quasar.GameUtils.Logic.Mode.GameManager.CurrentSetup;
 
@@ -145,8 +142,7 @@ namespace AvatarPanic
             switch (state)
             {
                 case Sections.PlayerSelectSection.ID:
-                case Sections.CampaignPlayingSection<Logic.Mode.Campaign.CampaignGameData>.ID:
-                case Sections.ArcadePlayingSection<Logic.Mode.Arcade.ArcadeGameData>.ID:
+                case Sections.StageSection.ID:
                     return false;
             }
 

@@ -3,15 +3,11 @@ using Quasar;
 using Quasar.Global;
 using Quasar.GUI;
 using Quasar.Language;
-using Quasar.Minigames;
-using Quasar.Timeline;
 using Quasar.Elements;
 using Quasar.Input;
-using Quasar.Intro;
 
 using AvatarPanic.Template;
 using AvatarPanic.Items.Game;
-using AvatarPanic.Logic.Managers;
 
 using GameUtils = Quasar.GameUtils;
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Player;
+using Quasar;
 using Quasar.Elements;
 using Quasar.Global;
 using Quasar.Textures;

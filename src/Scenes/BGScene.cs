@@ -2,7 +2,6 @@ using System;
 using Quasar;
 using Quasar.Elements;
 using Microsoft.Xna.Framework;
-using Quasar.Xml;
 using AvatarPanic.Items;
 using Quasar.Global;
 

@@ -6,8 +6,6 @@ using Quasar.GameUtils.Player;
 using Microsoft.Xna.Framework;
 using Quasar.Elements;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Prototypes;
-using Quasar.GameUtils.Animation;
 using Quasar.Meshes;
 using Quasar.Particles;
 using Quasar.Elements.Cameras;

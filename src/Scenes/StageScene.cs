@@ -5,7 +5,6 @@ using Quasar.Audios;
 using Quasar.Elements;
 using Quasar.Particles;
 using Quasar.Particles.Emitters;
-using Quasar.Xml;
 using Quasar.Global;
 using AvatarPanic.Items.Game;
 using AvatarPanic.Logic;

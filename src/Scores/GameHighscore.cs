@@ -18,9 +18,7 @@ using AvatarPanic.Logic.Stage;
 
 using AvatarPanic.Logic.Mode.Campaign;
 using AvatarPanic.Logic.Mode.Panic;
-using Quasar.GameUtils.Logic.Mode.Campaign;
 
-using AvatarPanic.Replays;
 
 namespace AvatarPanic.Scores
 {

@@ -22,7 +22,6 @@ using Quasar.Elements;
 using AvatarPanic.Items.Game.HUD;
 using AvatarPanic.Logic.Mode.Campaign;
 using AvatarPanic.Logic.Mode.Panic;
-using AvatarPanic.Replays;
 
 namespace AvatarPanic.Scores
 {

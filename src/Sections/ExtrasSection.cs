@@ -9,7 +9,6 @@ using Quasar.GameUtils.Player;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GUI.Serializer;
 using AvatarPanic.Config;
 using Quasar.GameUtils.Template;
 using Quasar.GameUtils.Template.Controls;
@@ -24,6 +23,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     internal class ExtrasSection : GUISection
     {
+        public const int ID = (int)Sections.Extras;
+
         /// <summary>
         /// Sub-menu linking to settings, high scores, credits and other games; cancel returns to
         /// the main menu.

@@ -9,17 +9,11 @@ using Quasar.GameUtils.Player;
 using Quasar.GameUtils.Sections;
 using Quasar.GUI.Controls;
 using Quasar.GameUtils.Meshes;
-using Quasar.GameUtils.Meshes._2D.Controls;
 using Quasar.Meshes.Text;
-using Quasar.GameUtils.Meshes.CustomShaders;
 using Quasar.Elements.Cameras;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Quasar.GUI;
-using Quasar.GameUtils.Meshes.Text;
-using Quasar.GameUtils.Controls;
-using Quasar.GUI.Controls.Selectors;
-using Quasar.GUI.Visitors;
 using AvatarPanic.Scores;
 using AvatarPanic.Template;
 using AvatarPanic.Template.Controls;
@@ -33,6 +27,8 @@ namespace AvatarPanic.Sections
   /// </summary>
   class HighScoresSection : GUISection
   {
+    public const int ID = (int)GameSectionsE.GameSectionsEx.HighScoresGame;
+
     private ProHighScores highScores;
 
     public HighScoresSection()

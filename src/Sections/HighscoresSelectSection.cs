@@ -9,7 +9,6 @@ using Quasar.GameUtils.Player;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GUI.Serializer;
 using AvatarPanic.Config;
 using Quasar.GameUtils.Template;
 using Quasar.GameUtils.Template.Controls;
@@ -25,6 +24,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     internal class HighscoresSelectSection : GUISection
     {
+        public const int ID = (int)Sections.Highscores;
+
         /// <summary>
         /// Filters the high-score list by game mode and player count before showing it.
         /// </summary>
@@ -38,7 +39,7 @@ namespace AvatarPanic.Sections
 
             modeSelector = AddSelector(g, "Mode", LanguageExtender.Translate("MODE"), true);
             modeSelector.addOption((int)GameHighscore.Modes.Panic, LanguageExtender.Translate("PANIC"));
-            modeSelector.addOption((int)GameHighscore.Modes.Arcade, LanguageExtender.Translate("ARCADE"));
+            modeSelector.addOption((int)GameHighscore.Modes.Tour, LanguageExtender.Translate("ARCADE"));
             // Selectors start from the stored filters, so returning keeps the last choice.
             modeSelector.CurrentOption = (int)GameP2PScoreManager.Instance.ScoreOrganizer.ModeFilter;
             modeSelector.OnInteraction += OnInteraction;

@@ -3,13 +3,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar;
 using Quasar.Textures;
-using Quasar.Effects;
 using Quasar.Global;
 using Quasar.Scenes;
 using Quasar.Input;
-using Quasar.Interpolators;
 using Quasar.Language;
-using Quasar.Pass;
 using Quasar.Shaders;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
@@ -31,6 +28,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     class LoadingSection : GUISection
     {
+        public const int ID = (int)Sections.Loading;
+
         /// <summary>
         /// The loader builds the next game section; this screen only shows progress and hands that
         /// section on.

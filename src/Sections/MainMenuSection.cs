@@ -3,18 +3,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Quasar;
 using Quasar.Textures;
-using Quasar.Effects;
 using Quasar.Global;
 using Quasar.Scenes;
 using Quasar.Input;
-using Quasar.Interpolators;
 using Quasar.Language;
-using Quasar.Pass;
 using Quasar.Shaders;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GUI.Serializer;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Player;
@@ -35,6 +31,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     class MainMenuSection : GUISection
     {
+        public const int ID = (int)Sections.MainMenu;
+
         /// <summary>
         /// The path is the group id plus the button id given in the constructor.
         /// </summary>

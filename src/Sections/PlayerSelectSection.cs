@@ -8,6 +8,7 @@ using Quasar.GameUtils.Template.Controls;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.Global;
+using Global = Quasar.Global;
 using Quasar.Language;
 
 namespace AvatarPanic.Sections
@@ -17,6 +18,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     class PlayerSelectSection : GUISection
     {
+        public const int ID = ExtendedGameState.PlayerSelect;
+
         PlayerSelect playerSelect;
 
         public PlayerSelectSection()

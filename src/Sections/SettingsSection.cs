@@ -7,7 +7,6 @@ using Quasar.Meshes;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.Sprites;
 using Quasar;
 using Quasar.Global;
 using Quasar.Language;
@@ -20,6 +19,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     internal class SettingsSection : Quasar.GameUtils.Sections.GUISection
     {
+        public const int ID = (int)Sections.Settings;
+
         private Selector audioSelector;
         private Selector musicSelector;
         private Selector vibrationSelector;

@@ -4,13 +4,12 @@ using AvatarPanic.Logic.Stage;
 using AvatarPanic.Scenes;
 using Microsoft.Xna.Framework;
 using Quasar;
-using Quasar.Audio;
 using Quasar.Elements;
 using Quasar.GameUtils.Audio;
 using Quasar.GameUtils.Game;
+using Quasar.Global;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Player;
-using Quasar.GameUtils.Render;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Storage;
 using Quasar.GUI;
@@ -23,7 +22,6 @@ using Quasar.Render.Sorters;
 using Quasar.Scenes;
 using System;
 using System.Collections.Generic;
-using AvatarPanic.Items.Stage;
 using AvatarPanic.Template;
 using Microsoft.Xna.Framework.GamerServices;
 using Quasar.GameUtils.XBLIG;
@@ -36,6 +34,8 @@ namespace AvatarPanic.Sections
     /// </summary>
     class StageSection : GameSection
     {
+        public const int ID = ExtendedGameState.Playing;
+
         private StageScene stageScene;
         private HUDScene HUDScene;
         private Quasar.Scene layoutScene;
@@ -109,15 +109,15 @@ namespace AvatarPanic.Sections
             {
                 bool activated = false;
 
-                switch (GameManager.GameMode)
+                switch ((GameMode)GameManager.GameMode)
                 {
-                    case AvatarPanic.Logic.Mode.Mode.CampaignMode:
+                    case GameMode.Campaign:
                         if (((CampaignPersistentGameData) GameManager.PersistentData).Level >= 8)
                         {
                             activated = true;
                         }
                         break;
-                    case AvatarPanic.Logic.Mode.Mode.PanicMode:
+                    case GameMode.Panic:
                         if (((AvatarPanic.Logic.Mode.Panic.PanicGameData) GameManager.CurrentGame).CurrentLevel >= 8)
                         {
                             activated = true;
@@ -313,14 +313,14 @@ namespace AvatarPanic.Sections
 
         public override void MainLoop()
         {
-            switch (GameManager.GameMode)
+            switch ((GameMode)GameManager.GameMode)
             {
-                case Mode.PanicMode:
+                case GameMode.Panic:
                     Quasar.GameUtils.Player.Player.SetPresence(Quasar.GameUtils.Game.GamerPresenceMode.InCampaignPlayingLevel,
                                        ((AvatarPanic.Logic.Mode.Panic.PanicGameData) GameManager.CurrentGame).
                                            CurrentLevel);
                     break;
-                case Mode.CampaignMode:
+                case GameMode.Campaign:
                     Quasar.GameUtils.Player.Player.SetPresence(Quasar.GameUtils.Game.GamerPresenceMode.InCampaignPlayingLevel, ((CampaignPersistentGameData) GameManager.PersistentData).Level + 1);
                     break;
             }

@@ -6,7 +6,6 @@ using Quasar.GUI;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.GUI.Elements;
 using Quasar.Items;
-using Quasar.Items._3D;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Shaders;

@@ -4,6 +4,7 @@ using Quasar.GUI.Elements;
 using Quasar.GameUtils.Template;
 using Quasar.Global;
 using Quasar.Meshes.Text;
+using Quasar;
 using Quasar.Meshes;
 
 namespace AvatarPanic.Template

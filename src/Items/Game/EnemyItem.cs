@@ -9,8 +9,6 @@ using Quasar.Global;
 using Quasar.Textures;
 using Quasar.Meshes;
 using Quasar.Shaders;
-using Quasar.Primitives;
-using Quasar.Items.Effects;
 using Quasar.Particles;
 
 namespace AvatarPanic.Items.Game

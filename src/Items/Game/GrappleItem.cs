@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.Elements;
 using Quasar.Global;
 using Quasar.Items;

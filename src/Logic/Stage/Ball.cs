@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using FarseerPhysics.Factories;
 using Quasar;
 using Quasar.Global;
-using Quasar.Logic;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Common;
@@ -26,6 +25,15 @@ namespace AvatarPanic.Logic.Stage
             public bool Direction;
             public Vector2 Position;
             public int Size;
+        }
+
+        /// <summary>
+        /// Named ball sizes: the smallest ball is size 1, the next one up size 2.
+        /// </summary>
+        public static class BallSizes
+        {
+            public const int Size_20 = 1;
+            public const int Size_40 = 2;
         }
         
         public enum BonusEffects

@@ -2,9 +2,6 @@ using FarseerPhysics;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using AvatarPanic.Logic.Objects;
-using AvatarPanic.Logic.Rendering.VisualEffects;
-using AvatarPanic.Logic.Stage.Conditions;
 using AvatarPanic.Logic.Stage.Enemies;
 
 namespace AvatarPanic.Logic.Stage

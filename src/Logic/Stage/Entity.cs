@@ -3,11 +3,6 @@ using FarseerPhysics;
 using FarseerPhysics.Dynamics;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using AvatarPanic.Logic.Geometry;
-using AvatarPanic.Logic.Objects;
-using AvatarPanic.Logic.Rendering;
-using AvatarPanic.Logic.Rendering.VisualEffects;
-using AvatarPanic.Logic.Stage.Scenarios;
 
 namespace AvatarPanic.Logic.Stage
 {

@@ -2,11 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using AvatarPanic.Logic;
 using Quasar.Global;
-using Quasar.Graphics.Render;
-using Quasar.Logic;
-using Quasar.Screen;
-using QuasarGameUtils.Screen;
-using Quasar.Xml;
 using Quasar.Input;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Common;
@@ -14,7 +9,6 @@ using FarseerPhysics.Factories;
 using FarseerPhysics.Dynamics.Contacts;
 using FarseerPhysics.Collision;
 using FarseerPhysics.Collision.Shapes;
-using GameUtils.Animation;
 
 #if DEBUG_INFO
 using Quasar.Graphics.Debug;

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Storage;
 using Quasar;
 using Quasar.ContentPipeline;
 using Quasar.Global;
-using Quasar.GameUtils.Collision;
 using Microsoft.Xna.Framework;
-using Quasar.Shapes;
 
 namespace AvatarPanic.Logic.Stage
 {

@@ -3,7 +3,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using Quasar;
 using AvatarPanic.Items.Game;
-using Quasar.Mode;
 
 
 namespace AvatarPanic.Logic.Stage

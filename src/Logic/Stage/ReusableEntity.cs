@@ -1,11 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Global;
-using Quasar.Graphics.Render;
-using Quasar.Logic;
-using Quasar.Screen;
-using QuasarGameUtils.Screen;
-using Quasar.Xml;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Factories;

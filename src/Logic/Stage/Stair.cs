@@ -7,7 +7,6 @@ using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Global;
-using Quasar.GameUtils.Logic.Stage;
 
 namespace AvatarPanic.Logic.Stage
 {

@@ -20,9 +20,7 @@ using AvatarPanic.Scores;
 using AvatarPanic.Template;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.Language;
-using Quasar.GameUtils.Components;
 using Quasar.GameUtils.Audio;
-using Quasar.Gamer;
 using Quasar.GameUtils.Scores;
 using AvatarPanic.Logic.Mode.Panic;
 using AvatarPanic.Logic.Stage;
@@ -128,7 +126,7 @@ namespace AvatarPanic.Items.Game.HUD {
             totalScore.StringBuilder.Length = 0;
             totalScore.StringBuilder.AppendNumber(cgd.PersistentData.ScoreManager.Score);
             worldRanking.StringBuilder.Length = 0;
-            GameHighscore.Modes mode = GameManager.GameMode != (int)ExtendedGameTemplate.GameModes.Local ? GameHighscore.Modes.Network : GameHighscore.Modes.SinglePlayer;
+            GameHighscore.Modes mode = GameManager.GameMode == (int)GameMode.Panic ? GameHighscore.Modes.Panic : GameHighscore.Modes.Tour;
             // PositionForScore is zero-based, so 1 is added for display, e.g. 0 becomes 1 plus its
             // ordinal suffix.
             int pos = GameP2PScoreManager.Instance.ScoreOrganizer.PositionForScore(mode, GameManager.CurrentSetup.PlayerIndices.Count, cgd.PersistentData.ScoreManager.Score, ScorePeriod.Daily) + 1;

@@ -2,7 +2,6 @@ using System.Text;
 using Quasar;
 using Microsoft.Xna.Framework;
 using Quasar.Meshes.Text;
-using Quasar.Xml;
 using AvatarPanic.Logic.Stage;
 using Quasar.Elements;
 using Quasar.Global;

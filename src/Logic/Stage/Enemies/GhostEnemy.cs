@@ -9,7 +9,6 @@ using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Global;
-using Quasar.Logic;
 
 namespace AvatarPanic.Logic.Stage.Enemies
 {

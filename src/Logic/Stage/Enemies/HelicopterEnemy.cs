@@ -4,7 +4,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using AvatarPanic.Logic.Stage.Cells;
 using AvatarPanic.Logic.Stage.Weapons;
 
 namespace AvatarPanic.Logic.Stage.Enemies

@@ -8,7 +8,6 @@ using Quasar.Global;
 using Quasar.Elements;
 using Quasar.Meshes;
 
-using AvatarPanic.Items.Sprites;
 
 using System.Xml.Linq;
 

@@ -6,7 +6,6 @@ using Quasar.Elements;
 using Quasar.GameUtils.Logic;
 using Quasar.Meshes;
 
-using AvatarPanic.Items.Sprites;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace AvatarPanic.Logic.Stage.Weapons

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using AvatarPanic.GameIO;
 using AvatarPanic.Logic.Stage;
 using Microsoft.Xna.Framework;
 using FarseerPhysics.Common;
 using Quasar;
-using Quasar.Logic;
+using GameUtils = Quasar.GameUtils;
 
 namespace AvatarPanic.Logic.Stage.Weapons
 {

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Quasar.Elements;
 using Quasar.GameUtils.Template.Controls;
 using Quasar.Global;
-using Quasar.Global.Exceptions;
-using Quasar.Graphics;
 using Quasar.Items;
 using Quasar.Meshes;
 using Quasar.Shaders;

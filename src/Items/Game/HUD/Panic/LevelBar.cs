@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 
 using Quasar;
+using Quasar.Global;
 using Quasar.Meshes;
 using Quasar.Textures;
 using Quasar.Shaders;
