@@ -305,6 +305,9 @@ namespace AvatarPanic.Scenes
             // enemy or grapple event may reach this scene before this point.
             powerupNodes = new Dictionary<int, PowerupItem>();
             enemyNodes = new Dictionary<int, EnemyItem>();
+            // Enemies present from the start were spawned by LoadLevel, before this scene existed.
+            foreach (Enemy enemy in stage.Enemies)
+                stage_OnEnemySpawn(stage, enemy, enemy is GhostEnemy ? Enemy.EnemyTypes.Ghost : enemy is HelicopterEnemy ? Enemy.EnemyTypes.Helicopter : Enemy.EnemyTypes.Ufo);
             grappleNodes = new Dictionary<int, GrappleItem>();
             stage.OnGrappleSpawn += new Action<Stage, Grapple>(stage_OnGrappleSpawn);
             stage.OnGrappleRemoved += new Action<Stage, Grapple>(stage_OnGrappleRemoved);

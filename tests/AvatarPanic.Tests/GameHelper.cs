@@ -50,6 +50,15 @@ namespace AvatarPanic.Tests
         }
 
         /// <summary>
+        /// Every screen printed, in order, each from its "== " header to just before its "== end ==".
+        /// </summary>
+        public static string[] Screens(string output)
+        {
+            string[] parts = output.Split("== end ==\n", StringSplitOptions.RemoveEmptyEntries);
+            return Array.FindAll(parts, p => p.StartsWith("== "));
+        }
+
+        /// <summary>
         /// The last screen printed: the text from the last "== " header to its "== end ==".
         /// </summary>
         public static string LastScreen(string output)

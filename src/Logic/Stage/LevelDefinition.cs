@@ -171,7 +171,7 @@ namespace AvatarPanic.Logic.Stage
 			// parse level attributes
 
 			level.levelSize = xe.ParseVector2Attribute("size", new Vector2(23, 12));
-			level.bgScene = xe.GetAttribute("bgScene", "Scenes/SnowBGScene");
+			level.bgScene = xe.GetAttribute("bgScene", "Snow");
 			level.breakablePlatformTex = xe.GetAttribute("breakPlatformTex", "BlockBreakableTex");
 			level.platformTex = xe.GetAttribute("platformTex", "BlockTex");
 

@@ -195,7 +195,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                     float distance = Vector2.Distance(Position, target);
                     // Distance this frame at the current speed; if it would pass the waypoint,
                     // switch to the next one now so the UFO never overshoots.
-                    float distanceMoved = Quasar.Global.Timer.DefaultTimer.LastIntervalSeconds * entityBody.LinearVelocity.Length();
+                    float distanceMoved = Stage.Timer.LastIntervalSeconds * entityBody.LinearVelocity.Length();
                     if (distanceMoved >= distance)
                     {
                         nextPathId++;

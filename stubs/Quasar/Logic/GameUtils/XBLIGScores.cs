@@ -6,6 +6,7 @@ using System.IO;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Net;
+using Microsoft.Xna.Framework.Storage;
 using Quasar.GameUtils.Scores;
 using Quasar.GameUtils.Storage;
 using Quasar.Global;
@@ -289,6 +290,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
         public void Update()
         {
             EnsureLoaded();
+            // The exchange with peers would run here while Enabled; there are no peers.
         }
 
         /// <summary>The aggregate list of <paramref name="period"/>, best first.</summary>
@@ -297,21 +299,19 @@ namespace Quasar.GameUtils.XBLIG.Scores
             return organizer.AggregateHighscores(period);
         }
 
-        /// <summary>Writes every stored score to the save folder.</summary>
+        /// <summary>
+        /// Writes every stored score to the save folder through the storage manager: at once, or,
+        /// while saving is held back (during a stage), as soon as it is allowed again.
+        /// </summary>
         public void Save()
         {
             EnsureLoaded();
-            if (!SaveFolder.SaveEnabled)
-            {
-                return;
-            }
+            StorageManager.Instance.Post(Write);
+        }
 
-            string folder = SaveFolder.Path;
-            Directory.CreateDirectory(folder);
-            string path = System.IO.Path.Combine(folder, FileName);
-            string temp = path + ".tmp";
-
-            using (var stream = File.Create(temp))
+        private void Write(StorageContainer container, object state)
+        {
+            using (Stream stream = container.CreateFile(FileName))
             using (var writer = new BinaryWriter(stream, Encoding.UTF8))
             {
                 writer.Write(FileVersion);
@@ -321,19 +321,20 @@ namespace Quasar.GameUtils.XBLIG.Scores
                     h.Write(writer);
                 }
             }
-            File.Move(temp, path, true);
         }
 
         private void EnsureLoaded()
         {
-            if (loaded)
+            if (!loaded)
             {
-                return;
+                loaded = true;
+                StorageManager.Instance.Exec(Read);
             }
-            loaded = true;
+        }
 
-            string path = System.IO.Path.Combine(SaveFolder.Path, FileName);
-            if (!File.Exists(path))
+        private void Read(StorageContainer container, object state)
+        {
+            if (!container.FileExists(FileName))
             {
                 return;
             }
@@ -341,7 +342,7 @@ namespace Quasar.GameUtils.XBLIG.Scores
             // Scores recorded before loading are kept; loaded ones are merged in order.
             try
             {
-                using (var stream = File.OpenRead(path))
+                using (Stream stream = container.OpenFile(FileName, FileMode.Open))
                 using (var reader = new BinaryReader(stream, Encoding.UTF8))
                 {
                     if (reader.ReadInt32() != FileVersion)
@@ -364,25 +365,6 @@ namespace Quasar.GameUtils.XBLIG.Scores
             {
                 // A damaged or cut file keeps whatever was read before the damage.
             }
-        }
-    }
-
-    /// <summary>
-    /// Where the scores file lives: the storage manager's save folder
-    /// (&lt;AVATARPANIC_SAVE_ROOT or current directory&gt;/&lt;container name&gt;).
-    /// </summary>
-    internal static class SaveFolder
-    {
-        /// <summary>The container folder path.</summary>
-        public static string Path
-        {
-            get { return StorageManager.Instance.Folder; }
-        }
-
-        /// <summary>Whether saving is allowed now.</summary>
-        public static bool SaveEnabled
-        {
-            get { return StorageManager.Instance.SaveEnabled; }
         }
     }
 }
