@@ -45,7 +45,7 @@ namespace AvatarPanic.Logic.Stage
 					case 4:
 						level = 30;
 						break;
-					case 66:
+					case 6:
 						level = 15;
 						break;
 					case 7:

@@ -620,7 +620,7 @@ namespace AvatarPanic.Logic.Stage
 
 			if (movement.X != 0)
 			{
-				velocity = new Vector2(0.0f, velocity.Y) + movement.X * tangent * 3.0f;
+				velocity = new Vector2(0.0f, velocity.Y) + movement.X * tangent * 6.0f;
 			}
 			else
 			{

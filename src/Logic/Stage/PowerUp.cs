@@ -170,7 +170,7 @@ namespace AvatarPanic.Logic.Stage
                     break;
 
                 case PowerUpTypes.Shield:
-                    //p.SetShield();
+                    p.SetShield();
                     Stage.GetScore(p, Position, 750);
                     break;
 

@@ -79,7 +79,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
             // wonLevel must be set before FinishStage, because that method branches on it.
             if (this.Stage.EffectiveBallCount == 0)
             {
-                this.wonLevel = false;
+                this.wonLevel = true;
                 this.FinishStage();
             }
         }

@@ -122,7 +122,7 @@ namespace AvatarPanic.Logic.Mode.Panic
         /// </summary>
         void stage_OnBallDestroyed(Stage.Stage arg1, Ball arg2)
         {
-            levelProgress += 2;
+            levelProgress++;
             if (levelProgress >= GameGlobals.Panic_BallsToLevelUp(persistentData.Setup.PlayerIndices.Count))
             {
                 level++;

@@ -42,7 +42,7 @@ namespace AvatarPanic.Logic.Stage.Weapons
                 GrappleShotData data = new GrappleShotData();
                 FixedArray8<Grapple> grapples = new FixedArray8<Grapple>(); //As we cannot do field initalization and constructor invocation for the grapple we have to use another array first
 
-                for (int i = 0; i < 7; ++i)
+                for (int i = 0; i < 8; ++i)
                 {
                     ShotgunGrappleParameters parameters = Pool<ShotgunGrappleParameters>.Fetch();
 
