@@ -631,7 +631,6 @@ namespace AvatarPanic.Scenes
         /// <param name="arg2">The removed enemy.</param>
         void stage_OnEnemyRemoved(Stage arg1, Enemy arg2)
         {
-            // This lookup throws if the enemy's spawn event was never received by this scene.
             Remove(enemyNodes[arg2.GetHashCode()]);
             enemyNodes.Remove(arg2.GetHashCode());
         }
