@@ -111,6 +111,7 @@ namespace AvatarPanic.Tests
             var game = (PanicGameData)Begin(new PanicGameSetup());
             Stage stage = game.Stage;
             Assert.Empty(stage.Balls);
+            Assert.Equal(GameGlobals.Panic_BallTimescale(1), stage.UsualBallTimescale);
 
             Assert.True(RunUntil(game, () => stage.IsInPlayableState));
             game.Update();

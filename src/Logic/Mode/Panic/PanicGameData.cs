@@ -87,6 +87,7 @@ namespace AvatarPanic.Logic.Mode.Panic
         protected override Quasar.GameUtils.Logic.Mode.IStage DoLoadStage()
         {
             Stage.Stage stage = base.DoLoadStage() as Stage.Stage;
+            stage.UsualBallTimescale = GameGlobals.Panic_BallTimescale(level);
             stage.OnBallDestroyed += stage_OnBallDestroyed;
             stage.OnAllPlayersDead += OnAllPlayersDead;
             
