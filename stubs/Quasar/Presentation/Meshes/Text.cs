@@ -210,48 +210,18 @@ namespace Quasar.Meshes.Text
     }
 
     /// <summary>
-    /// A boxed, wrapped text mesh; keeps its text in a live StringBuilder.
+    /// A boxed, wrapped text mesh; keeps its text like a text mesh.
     /// </summary>
-    public class TextBoxMesh : Mesh
+    public class TextBoxMesh : TextMesh
     {
-        private readonly StringBuilder builder;
-
         /// <summary>Creates a text box mesh.</summary>
         public TextBoxMesh(BitmapFont font, TextBoxDrawProperties properties, int capacity, bool dynamic)
+            : base(font, null, capacity, dynamic)
         {
-            Font = font;
-            Properties = properties;
-            builder = new StringBuilder(capacity > 0 ? capacity : 16);
             if (properties != null)
             {
                 Offset = properties.Offset;
             }
         }
-
-        /// <summary>The font.</summary>
-        public BitmapFont Font { get; }
-
-        /// <summary>The layout properties.</summary>
-        public TextBoxDrawProperties Properties { get; }
-
-        /// <summary>The live text buffer.</summary>
-        public StringBuilder StringBuilder
-        {
-            get { return builder; }
-        }
-
-        /// <summary>The text; setting it replaces the buffer's contents.</summary>
-        public string Text
-        {
-            get { return builder.ToString(); }
-            set
-            {
-                builder.Clear();
-                builder.Append(value);
-            }
-        }
-
-        /// <summary>The current text while visible (Alpha above 0.01), else null.</summary>
-        public override string ScreenText => Alpha > 0.01f ? builder.ToString() : null;
     }
 }
