@@ -13,7 +13,7 @@ namespace AvatarPanic.Items
     {
         public LoadingItem()
         {
-            TextMesh text = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(1, Vector2.Zero, HorizontalAlignment.Centre), 20);
+            TextMesh text = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(1, Vector2.Zero, HorizontalAlignment.Center), 20);
             text.Text = LanguageExtender.Translate("LOADING");
             addMesh(text);
         }

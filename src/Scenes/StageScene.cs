@@ -728,6 +728,8 @@ namespace AvatarPanic.Scenes
         {
             stage.OnBallSpawn -= new Action<Stage, Ball>(stage_OnBallSpawn);
             stage.OnBallRemoved -= new Action<Stage, Ball>(stage_OnBallRemoved);
+            stage.OnBallDestroyed -= new Action<Stage, Ball>(stage_OnBallDestroyed);
+            stage.OnBallHit -= new Action<Stage, Ball>(stage_OnBallHit);
 
             stage.OnPowerUpSpawn -= new Action<Stage, PowerUp>(stage_OnPowerUpSpawn);
             stage.OnPowerUpRemoved -= new Action<Stage, PowerUp>(stage_OnPowerUpRemoved);
@@ -736,9 +738,12 @@ namespace AvatarPanic.Scenes
             stage.OnEnemyRemoved -= new Action<Stage, Enemy>(stage_OnEnemyRemoved);
             stage.OnEnemySpawn -= new Action<Stage, Enemy, Enemy.EnemyTypes>(stage_OnEnemySpawn);
             stage.OnEnemyDie -= new Action<Stage, Enemy>(stage_OnEnemyDie);
+            stage.OnEnemyHit -= new Action<Stage, Enemy>(stage_OnEnemyHit);
 
             stage.OnPlayerDead -= new Action<Stage, Player>(stage_OnPlayerDead);
+            stage.OnResumeGameAfterPlayerDied -= new Action<Stage, Player>(stage_OnResumeGameAfterPlayerDied);
 
+            stage.OnPlatformRemoved -= new Action<Stage, Platform>(stage_OnPlatformRemoved);
             stage.OnStageReset -= new Action<Stage>(stage_OnStageReset);
 
             stage.OnGrappleSpawn -= new Action<Stage, Grapple>(stage_OnGrappleSpawn);

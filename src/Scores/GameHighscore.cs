@@ -243,7 +243,8 @@ namespace AvatarPanic.Scores
 		{
 			if (whs == null) return false;
 
-			return (whs.level == this.level &&
+			return (whs.mode == this.mode &&
+				whs.level == this.level &&
 				whs.numPlayers == this.numPlayers &&
 				whs.score == this.score &&
 				base.Equals(whs));

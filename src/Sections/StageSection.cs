@@ -339,6 +339,13 @@ namespace AvatarPanic.Sections
             {
                 case StageState.Paused:
                     XACTJukebox.Instance.Volume = 0.5f;
+                    // A controller lost while the guide is open clears the guide flag too.
+                    foreach (AvatarPanic.Logic.Stage.Player player in this.stage.Players)
+                    {
+                        if (player != null && !Gamepad.Instance(player.Owner).Connected)
+                            this.guideCausedPause = false;
+                    }
+
                     // A pause caused by the guide ends by itself once the guide closes. Otherwise
                     // the menu handles input.
                     if (this.guideCausedPause && !Guide.IsVisible)
@@ -382,7 +389,9 @@ namespace AvatarPanic.Sections
                         }
                     }
 
-                    if (Guide.IsVisible)
+                    // A pause already made above this frame (lost controller or Start) stays
+                    // unmarked.
+                    if (Guide.IsVisible && !this.stage.IsPaused)
                     {
                         // Marked so that MainLoop resumes when the guide closes.
                         this.guideCausedPause = true;

@@ -28,7 +28,7 @@ namespace AvatarPanic.Template
             bgMesh.Offset = new Vector2(5, -10);
             addMesh(bgMesh);
 
-            text = new BasicText(GameTemplate.TitleFont, new TextDrawProperties(1, Vector2.Zero, HorizontalAlignment.Centre), 40);
+            text = new BasicText(GameTemplate.TitleFont, new TextDrawProperties(1, Vector2.Zero, HorizontalAlignment.Center), 40);
             text.Transform.Translation = new Vector3(5, -10, 0);
             
             // The half-unit offsets in X and Y nudge the banner off whole-unit positions.

@@ -50,7 +50,7 @@ namespace AvatarPanic.Template
             bgMesh.Offset = new Vector2(0.5f);
             textItem.addMesh(bgMesh);
 
-            text = new TextMesh(ExtendedGameTemplate.HUDFont, new TextDrawProperties(2, Vector2.Zero, HorizontalAlignment.Centre), 30, true);
+            text = new TextMesh(ExtendedGameTemplate.HUDFont, new TextDrawProperties(2, Vector2.Zero, HorizontalAlignment.Center), 30, true);
             text.Offset = new Vector2(0, 6);
             text.Text = button.Text;
             text.Scale = 1.25f;

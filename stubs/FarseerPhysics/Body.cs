@@ -60,6 +60,12 @@ namespace FarseerPhysics.Dynamics
         /// <summary>The body angle in radians.</summary>
         public float Rotation { get; set; }
 
+        /// <summary>The body's fixtures, in add order.</summary>
+        public List<Fixture> FixtureList
+        {
+            get { return Fixtures; }
+        }
+
         /// <summary>Head of the list of this body's contacts (newest first), or null.</summary>
         public ContactEdge ContactList { get; internal set; }
 

@@ -93,6 +93,34 @@ namespace AvatarPanic.Tests
         }
 
         [Fact]
+        public void ZeroGravityAndBonusBallItemsAddOneShaderSlot()
+        {
+            Stage stage = StageHelper.Start(StageHelper.Level("<Platforms/><Stairs/><Balls>"
+                + "<Ball position=\"5,5\" size=\"2\" movementType=\"ZeroGravity\" weight=\"1\"/>"
+                + "<Ball position=\"15,5\" size=\"2\" extraFeatures=\"Bonus\" weight=\"1\"/></Balls><PowerUps chance=\"0\"/>"));
+            BallItem[] items = new StageScene(stage).Elements.OfType<BallItem>().ToArray();
+
+            Assert.Equal(2, items.Length);
+            Assert.All(items, item => Assert.Equal(3, item.Mesh.FirstMaterial.FloatParameters.Count));
+        }
+
+        [Fact]
+        public void DisposedStageSceneIgnoresLaterStageEvents()
+        {
+            Stage stage = StageHelper.Start(StageHelper.Level(
+                "<Platforms><Platform position=\"5,5\" width=\"3\" height=\"0.5\" canBreak=\"true\"/></Platforms><Stairs/>"
+                + "<Balls><Ball position=\"15,5\" size=\"1\" extraFeatures=\"Hard\" weight=\"1\"/></Balls><PowerUps chance=\"0\"/>"));
+            new StageScene(stage).Dispose();
+
+            stage.Balls[0].Hit(stage.Players[0], true);
+            stage.Balls[0].Hit(stage.Players[0], true);
+            stage.Platforms[0].Break(stage.Players[0]);
+            StageHelper.Run(stage, 1);
+
+            Assert.Empty(stage.Platforms);
+        }
+
+        [Fact]
         public void ClearedLevelShowsStageClearThenLoadsTheNextLevel()
         {
             string[] screens = GameHelper.Screens(GameHelper.Play(Arcade + ClearLevel1 + "SCREEN\nWAIT 400\nWAIT 80\nSCREEN\n"));

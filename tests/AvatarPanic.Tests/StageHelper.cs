@@ -25,14 +25,19 @@ namespace AvatarPanic.Tests
         }
 
         /// <summary>
-        /// Loads the level, spawns pad 1's player and runs the countdown until play starts.
+        /// Loads the level (after an earlier one, if given), spawns pad 1's player and runs the
+        /// countdown until play starts.
         /// </summary>
-        public static Stage Start(string levelXml, int seed = 1)
+        public static Stage Start(string levelXml, int seed = 1, string earlierLevelXml = null)
         {
             GameMath.Random = new FastRandom(seed);
             Gamepad.ResetAll();
             Stage stage = new Stage();
             stage.AddPlayer(PlayerIndex.One);
+            if (earlierLevelXml != null)
+            {
+                stage.LoadLevel(LevelDefinition.FromXml(XElement.Parse(earlierLevelXml)));
+            }
             stage.LoadLevel(LevelDefinition.FromXml(XElement.Parse(levelXml)));
             stage.RespawnPlayer(PlayerIndex.One);
             stage.StartGame();

@@ -188,6 +188,21 @@ namespace AvatarPanic.Tests
         }
 
         [Fact]
+        public void GrappleThatKillsUfoIsUsedUp()
+        {
+            Stage stage = StageHelper.Start(StageHelper.Level(
+                "<Platforms/><Stairs/><Balls/><Enemies><Enemy type=\"Ufo\" position=\"2,6\" path=\"22,6\"/></Enemies><PowerUps chance=\"0\"/>"));
+
+            // The UFO flies into the rising grapple's trail well below the ceiling.
+            StageHelper.Run(stage, 3);
+            StageHelper.Run(stage, 1, PadButtons.X);
+            StageHelper.Run(stage, 32);
+
+            Assert.Empty(stage.Enemies);
+            Assert.Empty(stage.Grapples);
+        }
+
+        [Fact]
         public void LevelTimerRunsOutKillingEveryone()
         {
             Stage stage = StageHelper.Start(StageHelper.Level(Empty).Replace("time=\"90000\"", "time=\"1000\""));
@@ -203,6 +218,17 @@ namespace AvatarPanic.Tests
             Assert.Equal(0, timeOutEnds);
             StageHelper.Run(stage, 15);
             Assert.True(timeOutEnds > 0);
+        }
+
+        [Fact]
+        public void ReloadedLevelKeepsOnlyItsOwnTimeLimitAndWalls()
+        {
+            Stage stage = StageHelper.Start(StageHelper.Level(Empty).Replace("time=\"90000\"", "time=\"0\""), 1,
+                StageHelper.Level(Empty).Replace("size=\"23,12\"", "size=\"13,12\""));
+
+            StageHelper.Run(stage, 100, PadButtons.Right);
+            Assert.Equal(StageState.Playing, stage.StageState);
+            Assert.True(stage.Players[0].Position.X > 20);
         }
     }
 }

@@ -58,7 +58,6 @@ namespace AvatarPanic.Items.Game
             // append one more after them.
             this.Mesh.FirstMaterial.FloatParameters.Add(0);
             this.Mesh.FirstMaterial.FloatParameters.Add(0);
-            this.Mesh.FirstMaterial.FloatParameters.Add(0);
 
             this.Mesh.FirstMaterial.SetForcedAlpha(false);
 
@@ -67,7 +66,8 @@ namespace AvatarPanic.Items.Game
                 case Ball.MovementTypes.ZeroGravity:
                     this.Mesh.Shader = ShaderManager.Shaders["Diamond"];
                     this.Mesh.FirstMaterial.Alpha = 1.0f;
-                    this.Mesh.FirstMaterial.FloatParameters.Add(this.transform.Scale.X);
+                    // Slot 2 gets the scale once it is set at the end of the constructor.
+                    this.Mesh.FirstMaterial.FloatParameters.Add(0);
                     break;
                 case Ball.MovementTypes.Evil:
                     this.Mesh.Shader = ShaderManager.Shaders["Evil"];
@@ -149,6 +149,10 @@ namespace AvatarPanic.Items.Game
                 ballSize *= 1.35f;
             }
             this.transform.Scale = new Vector3(ballSize);
+            if (ball.Data.MovementType == Ball.MovementTypes.ZeroGravity)
+            {
+                this.Mesh.FirstMaterial.FloatParameters[2] = this.transform.Scale.X;
+            }
         }
 
         protected override void DoUpdate()

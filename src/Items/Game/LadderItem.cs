@@ -18,10 +18,10 @@ namespace AvatarPanic.Items.Game {
             if (stair.HasSolidTop) {
                 RenderItem ri = new RenderItem(new XMesh("Blocks/BlockMesh"));
                 ri.Mesh.Shader = ShaderManager.Shaders["Block"];
-                // The child is scaled by the ladder's Y scale, so m undoes it; the top cap stays
-                // 0.5 world units tall whatever the ladder height.
+                // The child is scaled by the ladder's scale: X already gives it the stair's width,
+                // and m undoes Y, so the top cap stays 0.5 world units tall whatever the height.
                 float m = 1f / Transform.Scale.Y;
-                ri.Transform.Scale = new Microsoft.Xna.Framework.Vector3(stair.Size.X, m * 0.5f, 1);
+                ri.Transform.Scale = new Microsoft.Xna.Framework.Vector3(1, m * 0.5f, 1);
                 // Places the cap at the top edge: 0.5 is the top in local units, and m * 0.25 is
                 // half the cap height, centring it there.
                 ri.Transform.Translation = new Microsoft.Xna.Framework.Vector3(0, 0.5f - m * 0.25f, -0.52f);

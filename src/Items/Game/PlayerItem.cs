@@ -215,7 +215,7 @@ namespace AvatarPanic.Items.Game
             weaponFakeItem.Mesh.FirstMaterial.Textures.Add(TextureManager.LoadTexture("Models/PlayerWeapon/WeaponFakeTex"));
             weaponFakeItem.Mesh.Shader = ShaderManager.Shaders["Base"];
 
-            weaponFakeItem.Mesh.FirstMaterial.Diffuse = weaponItem.Mesh.FirstMaterial.Specular = Vector3.One;
+            weaponFakeItem.Mesh.FirstMaterial.Diffuse = weaponFakeItem.Mesh.FirstMaterial.Specular = Vector3.One;
             weaponFakeItem.Mesh.FirstMaterial.Ambient = new Vector3(0.6f);
             weaponFakeItem.Mesh.FirstMaterial.Shininess = 16;
 

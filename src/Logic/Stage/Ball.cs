@@ -446,8 +446,9 @@ namespace AvatarPanic.Logic.Stage
             xSpeed = GameGlobals.BallSpeed(data.MovementType, size, spawnParameters.Direction, childIndex) * (spawnParameters.Direction ? 1 : -1);
             ySpeed = GameGlobals.BallSpawnYSpeed(data.MovementType, size, spawnParameters.Direction, childIndex);
             entityBody.LinearVelocity = new Vector2(xSpeed, ySpeed);
-            // isHit is cleared here because ball objects are reused.
+            // isHit and the bonus effect are cleared here because ball objects are reused.
             isHit = false;
+            currentBonusEffect = BonusEffects.StopTime;
             Init(spawnParameters.Position);
         }
 

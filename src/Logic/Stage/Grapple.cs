@@ -362,6 +362,18 @@ namespace AvatarPanic.Logic.Stage
 			base.Release();
 		}
 
+		public override void Dispose()
+		{
+			base.Dispose();
+
+			// The trail body, with its fixture, leaves the world with the grapple's own body.
+			if (trailBody != null)
+			{
+				trailBody.Dispose();
+			}
+			trailBody = null;
+		}
+
 		private void Resize(Microsoft.Xna.Framework.Vector2 size, bool centered)
 		{
 			this.size = size;

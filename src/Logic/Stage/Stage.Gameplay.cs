@@ -70,10 +70,8 @@ namespace AvatarPanic.Logic.Stage
 		{
 			levelDefinition = ld;
 
-			// A LevelTime of 0 means no time limit. isTimed is only ever set here and never
-			// cleared, so reloading an untimed level on the same stage keeps it timed.
-			if (ld.LevelTime != 0)
-				isTimed = true;
+			// A LevelTime of 0 means no time limit.
+			isTimed = ld.LevelTime != 0;
 
 			// Separators
 
@@ -82,7 +80,9 @@ namespace AvatarPanic.Logic.Stage
 			// Four 2-unit-thick walls sit just outside the level rectangle, centred 1 unit beyond
 			// each edge, so their inner faces lie exactly on the level edges. For example, a size
 			// of 20x10 gives a top wall centred at (10, -1) and a right wall centred at (21, 5).
-			// The walls are added on every call, so loading a level twice leaves duplicate walls.
+			// Walls from an earlier load are removed first.
+			while (worldBody.FixtureList.Count > 0)
+				worldBody.FixtureList[0].Dispose();
 			FixtureFactory.CreateRectangle(size.X, 2, 1, new Vector2(size.X * 0.5f, -1), worldBody);
 			FixtureFactory.CreateRectangle(size.X, 2, 1, new Vector2(size.X * 0.5f, size.Y + 1), worldBody);
 			FixtureFactory.CreateRectangle(2, size.Y + 2, 1, new Vector2(-1, size.Y * 0.5f), worldBody);
@@ -380,15 +380,15 @@ namespace AvatarPanic.Logic.Stage
 			if (isDynamite && Timer.TotalTime >= nextDynamiteExplosion)
 				DoDynamite();
 
-			// An entry that spawns is removed without stepping back. The entry that moves into
-			// slot i is checked on the next tick instead of this one.
+			// An entry that spawns is removed and the index steps back, so the entry that moves
+			// into slot i is checked in this same tick.
 			for (int i = 0; i < nextEnemyAppearances.Count; i++)
 			{
 				var a = nextEnemyAppearances[i];
 				if (a.Key <= Timer.TotalTime)
 				{
 					SpawnEnemy(levelDefinition.Enemies[a.Value]);
-					nextEnemyAppearances.RemoveAt(i);
+					nextEnemyAppearances.RemoveAt(i--);
 				}
 			}
 

@@ -52,6 +52,7 @@ namespace AvatarPanic.Template.Controls
       title.Offset = new Vector2(0, -201);
       node.addMesh(back);
       node.addMesh(content);
+      node.addMesh(title);
       
       // Builds all fifteen rows once and only rewrites their text later. Rows sit 24 units apart,
       // from y 185 for the first row down to 185 - 24*14 = -151 for the last.

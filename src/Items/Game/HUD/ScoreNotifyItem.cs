@@ -51,7 +51,7 @@ namespace AvatarPanic.Items.Game.HUD
             for (int i = 0; i < 9; i++)
             {
                 texts[i] = new TextData();
-                texts[i].text = new TextMesh(AvatarPanic.Template.ExtendedGameTemplate.HUDFont, new TextDrawProperties(0.65f, HorizontalAlignment.Centered), 50, true);
+                texts[i].text = new TextMesh(AvatarPanic.Template.ExtendedGameTemplate.HUDFont, new TextDrawProperties(0.65f, HorizontalAlignment.Center), 50, true);
                 texts[i].item = new RenderItem(texts[i].text);
                 texts[i].item.Visible = false;
 

@@ -115,8 +115,9 @@ namespace AvatarPanic.Logic.Stage.Enemies
                     if (grapple == null || grapple.Collided) break;
                     if (state == States.FollowingPath || state == States.Hit)
                     {
-                        // Both flying and stunned UFOs die to a grapple; the shot's owner gets the
-                        // score.
+                        // Both flying and stunned UFOs die to a grapple, which is used up; the
+                        // shot's owner gets the score.
+                        grapple.Collide();
                         Die(grapple.Weapon.Player);
                     }
                     return false; // No physical reaction

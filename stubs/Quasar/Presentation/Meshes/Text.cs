@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework;
 namespace Quasar.Meshes.Text
 {
     /// <summary>
-    /// Horizontal text alignment (three spellings of centre are in use).
+    /// Horizontal text alignment.
     /// </summary>
     public enum HorizontalAlignment
     {
@@ -15,11 +15,7 @@ namespace Quasar.Meshes.Text
         /// <summary>Right aligned.</summary>
         Right,
         /// <summary>Centred.</summary>
-        Center,
-        /// <summary>Centred (alternative spelling).</summary>
-        Centre = Center,
-        /// <summary>Centred (alternative spelling).</summary>
-        Centered = Center
+        Center
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ namespace AvatarPanic.Items.Game.HUD.Campaign
             stageClearParticles.Transform.Translation = new Vector3(0, 75, -1);
             addChild(stageClearParticles);
 
-            levelPassed = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(HorizontalAlignment.Centre), 64, false);
+            levelPassed = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(HorizontalAlignment.Center), 64, false);
             levelPassed.Text = "STAGE_CLEAR".Translate();
             levelPassed.Offset = new Vector2(0, 128);
 
@@ -133,6 +133,12 @@ namespace AvatarPanic.Items.Game.HUD.Campaign
             }
 
             base.DoUpdate();
+        }
+
+        public override void Dispose()
+        {
+            stageClearSound.Dispose();
+            base.Dispose();
         }
     }
 }
