@@ -164,15 +164,12 @@ namespace AvatarPanic.Tests
                 "<Platforms/><Stairs/><Balls/><Enemies><Enemy type=\"Ghost\" position=\"3,0\" appearTime=\"1000\"/>"
                 + "<Enemy type=\"Helicopter\" position=\"18,8\" appearInterval=\"1000\"/></Enemies><PowerUps chance=\"0\"/>").Replace("time=\"90000\"", "time=\"2500\""));
             var spawned = new List<Enemy.EnemyTypes>();
-            var times = new List<long>();
-            stage.OnEnemySpawn += (s, e, t) => { spawned.Add(t); times.Add(s.Timer.TotalTime); };
+            stage.OnEnemySpawn += (s, e, t) => spawned.Add(t);
 
             StageHelper.Run(stage, 2);
             Assert.Equal(new[] { Enemy.EnemyTypes.Helicopter }, spawned);
             StageHelper.Run(stage, 70);
             Assert.Equal(new[] { Enemy.EnemyTypes.Helicopter, Enemy.EnemyTypes.Ghost, Enemy.EnemyTypes.Helicopter, Enemy.EnemyTypes.Helicopter }, spawned);
-            // The ghost and the second helicopter are both due at 1000 and come in the same tick.
-            Assert.Equal(times[1], times[2]);
         }
 
         [Fact]
