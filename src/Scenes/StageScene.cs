@@ -678,14 +678,14 @@ namespace AvatarPanic.Scenes
         {
             // Normal balls use the level's ball colour, zero-gravity balls use the diamond colour,
             // and evil balls get a zero (black) colour.
-            Vector3 texture = stage.LevelDefinition.BallColor;
+            Vector3 color = stage.LevelDefinition.BallColor;
 
             if (arg2.Data.MovementType == Ball.MovementTypes.ZeroGravity)
-                texture = stage.LevelDefinition.DiamondColor;
+                color = stage.LevelDefinition.DiamondColor;
             else if (arg2.Data.MovementType == Ball.MovementTypes.Evil)
-                texture = Vector3.Zero;
+                color = Vector3.Zero;
 
-            BallItem ballItem = new BallItem(arg2, texture);
+            BallItem ballItem = new BallItem(arg2, color);
             Add(ballItem);
             // Balls are keyed by Id. Adding a ball whose Id is already present throws.
             ballNodes.Add(arg2.Id, ballItem);

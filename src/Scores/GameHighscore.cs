@@ -50,8 +50,8 @@ namespace AvatarPanic.Scores
 		/// A single match result. Mode, level, player count and score are added to the fields kept
 		/// by the base record.
 		/// </summary>
-		public GameHighscore(string gamertag, DateTime when, Modes mode, int level, int numPlayers, long score, bool IsLocal)
-			: base(gamertag, when, IsLocal)
+		public GameHighscore(string gamertag, DateTime when, Modes mode, int level, int numPlayers, long score, bool isLocal)
+			: base(gamertag, when, isLocal)
 		{
 			this.mode = mode;
 			this.level = level;

@@ -144,27 +144,27 @@ namespace AvatarPanic.Items.Game
             ladderAnimation = new Quasar.ContentPipeline.AvatarColladaAnimation(Quasar.Global.Engine.ContentManager.Load<Quasar.ContentPipeline.AvatarColladaAnimation>("Animations/Ladder"));
             ladderDownAnimation = new Quasar.ContentPipeline.AvatarColladaAnimation(Quasar.Global.Engine.ContentManager.Load<Quasar.ContentPipeline.AvatarColladaAnimation>("Animations/LadderDown"));
 
-            Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate;
+            Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate;
 
             // A random pose is picked per player for the finished-stage celebration, so winners
             // and losers may show varied gestures.
             switch (Quasar.Global.GameMath.Random.Next(12))
             {
-                case 0: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate; break;
-                case 1: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Clap; break;
-                case 2: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleSurprised; break;
-                case 3: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleYawn; break;
-                case 4: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.FemaleLaugh; break;
-                case 5: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleAngry; break;
-                case 6: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.FemaleIdleCheckNails; break;
-                case 7: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleIdleCheckHand; break;
-                case 8: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleIdleStretch; break;
-                case 9: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleCry; break;
-                case 10: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.FemaleCry; break;
-                case 11: walkAnim = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Wave; break;
+                case 0: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Celebrate; break;
+                case 1: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Clap; break;
+                case 2: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleSurprised; break;
+                case 3: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleYawn; break;
+                case 4: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.FemaleLaugh; break;
+                case 5: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleAngry; break;
+                case 6: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.FemaleIdleCheckNails; break;
+                case 7: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleIdleCheckHand; break;
+                case 8: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleIdleStretch; break;
+                case 9: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.MaleCry; break;
+                case 10: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.FemaleCry; break;
+                case 11: celebratePreset = Microsoft.Xna.Framework.GamerServices.AvatarAnimationPreset.Wave; break;
             }
 
-            celebrateAnimation = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(walkAnim);
+            celebrateAnimation = new Microsoft.Xna.Framework.GamerServices.AvatarAnimation(celebratePreset);
 
             avatar = new Avatar(player.Owner, false);
 

@@ -233,20 +233,20 @@ namespace AvatarPanic.Logic.Stage
 			XElement ballElement = xe.Element("Balls");
 			foreach (XElement be in ballElement.Elements("Ball"))
 			{
-				BallData params1 = new BallData();
-				params1.MovementType = ParseMovementType(be.GetAttribute("movementType"));
-				params1.ExtraFeatures = ParseExtraFeatures(be.GetAttribute("extraFeatures"));
+				BallData ballData = new BallData();
+				ballData.MovementType = ParseMovementType(be.GetAttribute("movementType"));
+				ballData.ExtraFeatures = ParseExtraFeatures(be.GetAttribute("extraFeatures"));
 				// Overwrites the field initialiser of 1 with whatever ParseFloatAttribute returns
 				// for this element.
-				params1.Weight = be.ParseFloatAttribute("weight");
+				ballData.Weight = be.ParseFloatAttribute("weight");
 
-				var params2 = new Ball.BallSpawnParameters();
-				params2.Position = be.ParseVector2Attribute("position");
-				params2.FourChildren = be.ParseBoolAttribute("fourChildren", false);
-				params2.Direction = be.ParseBoolAttribute("direction", false);
-				params2.Size = be.ParseIntAttribute("size", 1);
+				var spawnParameters = new Ball.BallSpawnParameters();
+				spawnParameters.Position = be.ParseVector2Attribute("position");
+				spawnParameters.FourChildren = be.ParseBoolAttribute("fourChildren", false);
+				spawnParameters.Direction = be.ParseBoolAttribute("direction", false);
+				spawnParameters.Size = be.ParseIntAttribute("size", 1);
 
-				level.balls.Add(new KeyValuePair<BallData, Ball.BallSpawnParameters>(params1, params2));
+				level.balls.Add(new KeyValuePair<BallData, Ball.BallSpawnParameters>(ballData, spawnParameters));
 			}
 
 			// enemies

@@ -46,11 +46,11 @@ namespace AvatarPanic.Logic.Stage
             entityBody.IgnoreGravity = true;
 			// The platform itself is passed as fixture user data, so collision handlers can get
 			// back to this object.
-			var ent = FixtureFactory.CreatePolygon(CreateVertices(platformData), 1, entityBody, this);
-            ent.CollisionFilter.CollisionCategories = Category.Cat5;
+			var fixture = FixtureFactory.CreatePolygon(CreateVertices(platformData), 1, entityBody, this);
+            fixture.CollisionFilter.CollisionCategories = Category.Cat5;
             // Only these categories hit platforms; adding a new kind of body means adding its
             // category here too.
-            ent.CollisionFilter.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat3 | Category.Cat4 | Category.Cat8 | Category.Cat9;
+            fixture.CollisionFilter.CollidesWith = Category.Cat1 | Category.Cat2 | Category.Cat3 | Category.Cat4 | Category.Cat8 | Category.Cat9;
 			entityBody.Position = platformData.position;
 		}
 

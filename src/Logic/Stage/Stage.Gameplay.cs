@@ -479,12 +479,12 @@ namespace AvatarPanic.Logic.Stage
 		/// <param name="e">The enemy data</param>
 		public void SpawnEnemy(LevelDefinition.EnemyData e)
 		{
-			Enemy p = Enemy.Create(this, e);
+			Enemy enemy = Enemy.Create(this, e);
 
 			// Event
-			if (OnEnemySpawn != null) OnEnemySpawn(this, p, e.type);
+			if (OnEnemySpawn != null) OnEnemySpawn(this, enemy, e.type);
 
-			enemies.Add(p);
+			enemies.Add(enemy);
 		}
 		#endregion
 

@@ -31,7 +31,7 @@ namespace AvatarPanic.Items.Game.HUD {
     /// accepted only after five seconds.
     /// </summary>
     class GameOverItem : RenderItem {
-        TextMesh levelPassed;
+        TextMesh title;
         ParticleSystem stageClearParticles;
         public event Action<HUDScene.EFinishAction> OnConfirm;
         long startTime = 0;
@@ -50,10 +50,10 @@ namespace AvatarPanic.Items.Game.HUD {
             stageClearParticles = ParticleSystem.Load("StageClear");
             stageClearParticles.Transform.Translation = new Vector3(0, 75, -1);
             addChild(stageClearParticles);
-            levelPassed = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(HorizontalAlignment.Center), 64, false);
-            levelPassed.Text = "GAME_OVER".Translate();
-            levelPassed.Offset = new Vector2(0, 128);
-            addChild(new RenderItem(levelPassed));
+            title = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(HorizontalAlignment.Center), 64, false);
+            title.Text = "GAME_OVER".Translate();
+            title.Offset = new Vector2(0, 128);
+            addChild(new RenderItem(title));
             addMesh(new BorderedRectangle(TextureManager.Textures["HUD/ResultsBG"], new Vector2((Camera2D.PseudoBackBufferWidth * 0.4f + 64), 256), new Vector2(0, -96),
                 new float[] { 12,12,12,12 }));
 
@@ -103,11 +103,11 @@ namespace AvatarPanic.Items.Game.HUD {
             if (cgd.PersistentData.Lives <= 0 || cg != null && cg.CurrentLevel >= 50) {
                 if (!cgd.PersistentData.CanRetry) {
                     congratulationsSound.Start();
-                    levelPassed.Text = "CONGRATULATIONS".Translate();
+                    title.Text = "CONGRATULATIONS".Translate();
                 }
                 else {
                     gameOverSound.Start();
-                    levelPassed.Text = "GAME_OVER".Translate();
+                    title.Text = "GAME_OVER".Translate();
                 }
             }
             // The lives bonus row shows only when the run cannot be retried and the bonus is

@@ -91,10 +91,10 @@ namespace AvatarPanic.Logic.Mode.Campaign
                         levelData.completed = (int)levelElem.ParseIntAttribute("completed");
 
                         
-                        foreach (XElement shots in levelElem.Elements("PowerUp"))
+                        foreach (XElement powerUps in levelElem.Elements("PowerUp"))
                         {
-                            PowerUp.PowerUpTypes p = (PowerUp.PowerUpTypes)shots.ParseIntAttribute("type");
-                            int count = shots.ParseIntAttribute("count");
+                            PowerUp.PowerUpTypes p = (PowerUp.PowerUpTypes)powerUps.ParseIntAttribute("type");
+                            int count = powerUps.ParseIntAttribute("count");
 
                             // Add throws if a level element has the same type twice, or if two
                             // elements share a level number.
@@ -161,9 +161,9 @@ namespace AvatarPanic.Logic.Mode.Campaign
             Save();
         }
 
-        void stage_OnGetScore(Stage.Stage arg1, Player player, Vector2 position, int arg2)
+        void stage_OnGetScore(Stage.Stage arg1, Player player, Vector2 position, int score)
         {
-            currentLevelData.totalScore += arg2;
+            currentLevelData.totalScore += score;
         }
         void stage_OnPowerUpPickedUp(Stage.Stage stage, Player player, PowerUp powerUp)
         {
@@ -204,10 +204,10 @@ namespace AvatarPanic.Logic.Mode.Campaign
 
                     foreach (var s in l.Value.pickedPowerUps)
                     {
-                        XElement pushes = new XElement("PowerUp");
-                        pushes.SetIntAttribute("type", (int)s.Key);
-                        pushes.SetIntAttribute("count", s.Value);
-                        level.Add(pushes);
+                        XElement powerUps = new XElement("PowerUp");
+                        powerUps.SetIntAttribute("type", (int)s.Key);
+                        powerUps.SetIntAttribute("count", s.Value);
+                        level.Add(powerUps);
                     }
 
                     foreach (var s in l.Value.shots)

@@ -105,9 +105,9 @@ namespace AvatarPanic.Logic.Mode.Panic
                 persistentData.DecLives();
                 stage.ResetStage();
                 stage.StartGame();
-                foreach (var player in persistentData.Setup.PlayerIndices)
+                foreach (var playerIndex in persistentData.Setup.PlayerIndices)
                 {
-                    stage.RespawnPlayer(player);
+                    stage.RespawnPlayer(playerIndex);
                 }
                 ballSpawnTimeLeft = 5000;
                 levelProgress = 0;

@@ -124,13 +124,13 @@ namespace AvatarPanic.Items.Game.HUD.Campaign
                 text.Diffuse = Vector3.One;
             }
 
-            const int milliseconds = 1000;
-            const int milisecondsInMinute = 60000;
+            const int millisecondsInSecond = 1000;
+            const int millisecondsInMinute = 60000;
 
             // Adding 999 rounds up to the next whole second, so the clock shows 00:00 only at
             // exactly zero. For example, 61500 ms gives 62499, which reads 1:02.
-            int minutes = (timeLeft + milliseconds-1)/ milisecondsInMinute;
-            int seconds = (timeLeft + milliseconds-1) % milisecondsInMinute / milliseconds;
+            int minutes = (timeLeft + millisecondsInSecond-1)/ millisecondsInMinute;
+            int seconds = (timeLeft + millisecondsInSecond-1) % millisecondsInMinute / millisecondsInSecond;
 
             text.StringBuilder.AppendNumber(minutes, 2, AppendNumberOptions.LeadingZero);
             text.StringBuilder.Append(":");

@@ -107,8 +107,8 @@ namespace AvatarPanic.Items.Game.HUD.Panic
             // Tint follows the eased scale: at 1.5 the blue channel is (2 - 1.5)^2 = 0.25, giving
             // yellow; at 1.0 it is 1, giving white.
             this.scoreMesh.Scale = GameMath.Interpolate(scoreMesh.Scale, 1.0f, 0.2f);
-            float green = (2.0f - this.scoreMesh.Scale) * (2.0f - this.scoreMesh.Scale);
-            this.scoreMesh.Diffuse = new Vector3(1, 1, green);
+            float blue = (2.0f - this.scoreMesh.Scale) * (2.0f - this.scoreMesh.Scale);
+            this.scoreMesh.Diffuse = new Vector3(1, 1, blue);
 
             // Same curve on green and blue, so a lives change flashes red.
             this.livesMesh.Scale = GameMath.Interpolate(this.livesMesh.Scale, 1.0f, 0.2f);
@@ -117,8 +117,8 @@ namespace AvatarPanic.Items.Game.HUD.Panic
 
             // Here red is lowered, so a level change flashes cyan.
             this.levelMesh.Scale = GameMath.Interpolate(this.levelMesh.Scale, 1.0f, 0.2f);
-            float rb = (2.0f - this.levelMesh.Scale) * (2.0f - this.levelMesh.Scale);
-            this.levelMesh.Diffuse = new Vector3(rb, 1, 1);
+            float red = (2.0f - this.levelMesh.Scale) * (2.0f - this.levelMesh.Scale);
+            this.levelMesh.Diffuse = new Vector3(red, 1, 1);
 
 
             base.DoUpdate();
