@@ -152,9 +152,7 @@ namespace AvatarPanic.Template
 
         public override GroupNode CreateGroup(Group group)
         {
-            GroupNode node = base.CreateGroup(group);
-
-            return node;
+            return base.CreateGroup(group);
         }
 
         protected override void CreateElement(Layout layout, LayoutElement element)

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using AvatarPanic.Logic.Stage;
 using AvatarPanic.Logic.Stage.Enemies;
-using Microsoft.Xna.Framework.Graphics;
 using Quasar;
 using Quasar.Items;
 using Quasar.Global;
@@ -41,7 +40,7 @@ namespace AvatarPanic.Items.Game
                     this.addMesh(MeshManager.Meshes["Enemies/WalkingEnemyMesh"]);
 
                     this.Mesh.Shader = ShaderManager.Shaders["WalkingEnemy"];
-                    this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/WalkingEnemyTex");
+                    this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/WalkingEnemyTex");
                     this.Mesh.FirstMaterial.Specular = new Vector3(1f,1f,1f);
                     this.Mesh.FirstMaterial.Diffuse = new Vector3(0.75f,0.75f,0.75f);
                     this.Mesh.FirstMaterial.Ambient = new Vector3(0.5f, 0.5f, 0.5f);
@@ -57,7 +56,7 @@ namespace AvatarPanic.Items.Game
                     this.addMesh(MeshManager.Meshes["Enemies/FlyingEnemyMesh"]);
 
                     this.Mesh.Shader = ShaderManager.Shaders["FlyingEnemy"];
-                    this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/FlyingEnemyTex");
+                    this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/FlyingEnemyTex");
                     this.Mesh.FirstMaterial.Specular = new Vector3(1f, 1f, 1f);
                     this.Mesh.FirstMaterial.Diffuse = new Vector3(0.75f, 0.75f, 0.75f);
                     this.Mesh.FirstMaterial.Ambient = new Vector3(0.5f, 0.5f, 0.5f);
@@ -74,7 +73,7 @@ namespace AvatarPanic.Items.Game
                     this.addMesh(MeshManager.Meshes["Enemies/UfoEnemyMesh"]);
 
                     this.Mesh.Shader = ShaderManager.Shaders["UfoEnemy"];
-                    this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/UfoEnemyTex");
+                    this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/UfoEnemyTex");
                     this.Mesh.FirstMaterial.Specular = new Vector3(1f, 1f, 1f);
                     this.Mesh.FirstMaterial.Diffuse = new Vector3(0.75f, 0.75f, 0.75f);
                     this.Mesh.FirstMaterial.Ambient = new Vector3(0.5f, 0.5f, 0.5f);
@@ -130,11 +129,11 @@ namespace AvatarPanic.Items.Game
                         // never while the ghost is hit.
                         if (ghost.State != Logic.Stage.Enemies.GhostEnemy.States.Hit && ((int)(Timer.DefaultTimer.TotalTimeSeconds + this.timeOffset)) % 4 == 0)
                         {
-                            this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/WalkingEnemy2Tex");
+                            this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/WalkingEnemy2Tex");
                         }
                         else
                         {
-                            this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/WalkingEnemyTex");
+                            this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/WalkingEnemyTex");
                         }
                         
                         switch (ghost.State)
@@ -145,7 +144,7 @@ namespace AvatarPanic.Items.Game
                             case Logic.Stage.Enemies.GhostEnemy.States.Hit:
                                 // The sine is clipped to ±0.1, then multiplied by 10, so the
                                 // wobble is a square-like swing of about ±45° at 6 rad/s.
-                                float rotVal = 10f * GameMath.Clamp(-.1f, .1f, (float)Math.Sin((double)(Timer.DefaultTimer.TotalTimeSeconds * 6f))) * MathHelper.PiOver4;
+                                float rotVal = 10f * GameMath.Clamp(-.1f, .1f, (float)Math.Sin(Timer.DefaultTimer.TotalTimeSeconds * 6f)) * MathHelper.PiOver4;
                                 targetRotation = Quaternion.CreateFromAxisAngle(Vector3.UnitY, rotVal);
                                 break;
                         }
@@ -162,15 +161,15 @@ namespace AvatarPanic.Items.Game
                         {
                             this.transform.Translation += new Vector3(GameMath.RandomVector2(-0.07f, 0.07f), 0f);
                         }
-                        this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/FlyingEnemy2Tex");
+                        this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/FlyingEnemy2Tex");
                     }
                     else if (((int)((Timer.DefaultTimer.TotalTimeSeconds + this.timeOffset) * 5)) % 10 == 0)
                     {
-                        this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/FlyingEnemy3Tex");
+                        this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/FlyingEnemy3Tex");
                     }
                     else
                     {
-                        this.Mesh.FirstMaterial.Texture = (Texture2D)TextureManager.LoadTexture("Models/Enemies/FlyingEnemyTex");
+                        this.Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Models/Enemies/FlyingEnemyTex");
                     }
 
                     this.particles.EnableEmitters = ((Logic.Stage.Enemies.HelicopterEnemy)(this.enemy)).State == Logic.Stage.Enemies.HelicopterEnemy.States.Fleeing;

@@ -39,13 +39,13 @@ namespace AvatarPanic.Logic.Stage
 
             // Enemies sit in category 9 so other objects can filter on them; subclasses may narrow
             // CollidesWith.
-            entityFixture.CollisionFilter.CollisionCategories = (Category)Category.Cat9;
-            entityFixture.CollisionFilter.CollidesWith = (Category)(
+            entityFixture.CollisionFilter.CollisionCategories = Category.Cat9;
+            entityFixture.CollisionFilter.CollidesWith =
                  Category.Cat1 |
                  Category.Cat2 |  // Player
                  Category.Cat3 |
                  Category.Cat5 |
-                 Category.Cat7);
+                 Category.Cat7;
         }
         
         public void Release()

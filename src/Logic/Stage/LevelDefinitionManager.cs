@@ -61,9 +61,7 @@ namespace AvatarPanic.Logic.Stage
 
 		static void LoadLevels()
 		{
-			string path = LEVELS_DIR;
-
-			var dir = DirectoryManager.GetDirectory(path);
+			var dir = DirectoryManager.GetDirectory(LEVELS_DIR);
 			// If the directory is missing, both lists stay empty.
 			if (dir != null)
 			{

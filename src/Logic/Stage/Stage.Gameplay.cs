@@ -775,11 +775,11 @@ namespace AvatarPanic.Logic.Stage
 			{
 				// Consecutive scored balls of the same size build up a combo, and any other size
 				// restarts it at 1. Balls removed without score leave the combo unchanged.
-				if (lastComboSize == (int)b.Size)
+				if (lastComboSize == b.Size)
 					comboCount++;
 				else
 				{
-					lastComboSize = (int)b.Size;
+					lastComboSize = b.Size;
 					comboCount = 1;
 				}
 

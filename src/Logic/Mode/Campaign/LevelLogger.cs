@@ -88,7 +88,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
                         levelData.livesLost = levelElem.ParseIntAttribute("livesLost");
                         levelData.totalTime = levelElem.ParseLongAttribute("totalTime");
                         levelData.totalScore = levelElem.ParseLongAttribute("totalScore");
-                        levelData.completed = (int)levelElem.ParseIntAttribute("completed");
+                        levelData.completed = levelElem.ParseIntAttribute("completed");
 
                         
                         foreach (XElement powerUps in levelElem.Elements("PowerUp"))
@@ -150,8 +150,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
             stage.OnPowerUpPickedUp -= stage_OnPowerUpPickedUp;
             stage.OnGrappleSpawn -= stage_OnGrappleSpawn;
 
-            // The time is truncated to a whole number in the stage timer's own units.
-            currentLevelData.totalTime += (long)stage.Timer.TotalTime;
+            currentLevelData.totalTime += stage.Timer.TotalTime;
             if (wonLevel)
                 currentLevelData.completed++;
 

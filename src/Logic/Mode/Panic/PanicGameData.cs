@@ -168,7 +168,7 @@ namespace AvatarPanic.Logic.Mode.Panic
         {
             get
             {
-                return ((float)levelProgress) / ((float)GameGlobals.Panic_BallsToLevelUp((persistentData.Setup).PlayerIndices.Count));
+                return (float)levelProgress / GameGlobals.Panic_BallsToLevelUp(persistentData.Setup.PlayerIndices.Count);
             }
         }
 

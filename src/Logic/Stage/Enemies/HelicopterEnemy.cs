@@ -62,7 +62,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
 
             entityFixture.OnCollision += OnCollision;
             // Replaces the base filter entirely: only player, balls and grapple reach OnCollision.
-            entityFixture.CollisionFilter.CollidesWith = (Category)(Category.Cat4 | Category.Cat3 | Category.Cat2); // Player | Balls | Player Grapple
+            entityFixture.CollisionFilter.CollidesWith = Category.Cat4 | Category.Cat3 | Category.Cat2; // Player | Balls | Player Grapple
         }
 
         /// <summary>
