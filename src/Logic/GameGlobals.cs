@@ -119,10 +119,9 @@ namespace AvatarPanic.Logic
             {
                 case Ball.MovementTypes.Standard:
                 case Ball.MovementTypes.Evil:
-                    // DefaultPowerUpChance (0.2) is reused here as the size damping step, so
-                    // changing the drop chance also changes bounce height. Size 3, child 0 gives 8
-                    // / (1 + 2 * 0.2) = 5.71.
-                    return (childIndex < 2 ? 8f : 12f) / (1f + (size - 1) * DefaultPowerUpChance);
+                    // Each size step damps the launch by 0.2. Size 3, child 0 gives 8 / (1 + 2 *
+                    // 0.2) = 5.71.
+                    return (childIndex < 2 ? 8f : 12f) / (1f + (size - 1) * 0.2f);
                 case Ball.MovementTypes.ZeroGravity:
                     // Zero-gravity children swap the two speeds by index and direction, so
                     // siblings drift apart at different rates.
@@ -158,12 +157,12 @@ namespace AvatarPanic.Logic
         }
 
         /// <summary>
-        /// StairThreshold (0.1) is reused as the per-size step. Size 3 gives base 0.9, then 0.9 *
+        /// Each size adds 0.1 to the base. Size 3 gives base 0.9, then 0.9 *
         /// 12 / weight. A zero weight gives infinity.
         /// </summary>
         public static float MaxSpeed(float ballWeight, int size)
         {
-            float baseSpeed = 0.7f + (size - 1) * StairThreshold;
+            float baseSpeed = 0.7f + (size - 1) * 0.1f;
             return baseSpeed * Gravity / ballWeight;
         }
 
@@ -243,9 +242,7 @@ namespace AvatarPanic.Logic
                     score = 400;
                     break;
                 case 5:
-                    // Size 5 reuses HelicopterKillScore (600), so editing the helicopter reward
-                    // also changes this.
-                    score = HelicopterKillScore;
+                    score = 600;
                     break;
             }
 

@@ -173,10 +173,10 @@ namespace AvatarPanic.Logic.Stage
             this.entityBody.SleepingAllowed = false;
             this.entityBody.LinearDamping = 0;
             this.entityBody.IgnoreGravity = true;
-            Vertices vertices = new Vertices(8);
+            Vertices vertices = new Vertices(GameGlobals.CIRCLE_POINTS);
             // Eight placeholder vertices are filled by SetCircleVertices, and Init later resizes
             // them in place.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < GameGlobals.CIRCLE_POINTS; i++)
             {
                 vertices.Add(Vector2.Zero);
             }
@@ -310,7 +310,7 @@ namespace AvatarPanic.Logic.Stage
                     { 
                         // Hitting a ceiling sends the ball down at a quarter of its upward speed
                         // (capped at the maximum). For example, 8 upward becomes -2.
-                        ySpeed = -Math.Min(ySpeed, GameGlobals.MaxSpeed(ballData.Weight, size)) * 0.25f;
+                        ySpeed = -Math.Min(ySpeed, GameGlobals.MaxSpeed(ballData.Weight, size)) * GameGlobals.BallCeilingReboundFactor;
                     }
                 }
 
@@ -351,7 +351,7 @@ namespace AvatarPanic.Logic.Stage
             }
             else
             { 
-                if (size > 1)
+                if (size > BallSizes.Size_20)
                 {
                     // Four-children balls spawn two pairs. Child indices 0 to 3 keep the pairs
                     // distinct, and only the second pair's right child carries the four-children
@@ -371,7 +371,7 @@ namespace AvatarPanic.Logic.Stage
                         param.Position = rightPosition;
                         param.Direction = true;
                         param.Size = size - 1;
-                        param.FourChildren = (param.Size > 1) && (i == 1);
+                        param.FourChildren = (param.Size > BallSizes.Size_20) && (i == 1);
                         Stage.SpawnBall(ballData, param, i * 2 + 1, LeftMost, false);
                     }
                 }
@@ -380,11 +380,11 @@ namespace AvatarPanic.Logic.Stage
                 {
                     // Popping the last leftmost size-1 ball pauses time for 2000 ms, but only when
                     // scoring.
-                    if (Size == 1 && LeftMost)
+                    if (Size == BallSizes.Size_20 && LeftMost)
                     {
                         if (score)
                         {
-                            Stage.StartStopTime(2000, false);
+                            Stage.StartStopTime(GameGlobals.LeftMostBallStopTime, false);
                         }
                     }
                 }
@@ -404,10 +404,10 @@ namespace AvatarPanic.Logic.Stage
         private void SetCircleVertices(Vertices v, float radius)
         {
             this.radius = radius;
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < GameGlobals.CIRCLE_POINTS; i++)
             {
                 // Eight evenly spaced points, one every 45 degrees, approximate the circle.
-                v[i] = GameMath.VectorFromAngle((float)i / (float)8 * MathHelper.TwoPi, radius);
+                v[i] = GameMath.VectorFromAngle((float)i / GameGlobals.CIRCLE_POINTS * MathHelper.TwoPi, radius);
             }
         }
 
@@ -423,7 +423,7 @@ namespace AvatarPanic.Logic.Stage
             if (appear)
             {
                 this.isAppearing = appear;
-                this.appearTimeLeft = 1000;
+                this.appearTimeLeft = GameGlobals.BallAppearTime;
             }
             else
             {
@@ -467,7 +467,7 @@ namespace AvatarPanic.Logic.Stage
                     case MovementTypes.Evil:
                         // Gravity of 12 per second, scaled by the stage time scale, with vertical
                         // speed clamped to the weight and size maximum.
-                        ySpeed = GameMath.Clamp(-GameGlobals.MaxSpeed(ballData.Weight, this.size), GameGlobals.MaxSpeed(ballData.Weight, this.size), ySpeed - elapsed * timeScale * 12f);
+                        ySpeed = GameMath.Clamp(-GameGlobals.MaxSpeed(ballData.Weight, this.size), GameGlobals.MaxSpeed(ballData.Weight, this.size), ySpeed - elapsed * timeScale * GameGlobals.Gravity);
                         break;
                     case MovementTypes.ZeroGravity:
                         ySpeed = GameMath.Clamp(-GameGlobals.MaxSpeed(ballData.Weight, this.size), GameGlobals.MaxSpeed(ballData.Weight, this.size), ySpeed);
@@ -497,7 +497,7 @@ namespace AvatarPanic.Logic.Stage
             switch (currentBonusEffect)
             {
                 case BonusEffects.StopTime:
-                    Stage.StartStopTime(6000, false);
+                    Stage.StartStopTime(GameGlobals.BallStopTimeBonus, false);
                     break;
                 case BonusEffects.ClearStage:
                     Stage.StartClearStage();

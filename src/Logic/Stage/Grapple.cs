@@ -257,11 +257,11 @@ namespace AvatarPanic.Logic.Stage
 					
 					if (type == GrappleTypes.Fast)
 					{
-						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, 16.0f);
+						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, GameGlobals.FastGrappleSpeed);
 					}
 					else
 					{
-						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, 6.5f);
+						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, GameGlobals.GrappleSpeed);
 					}
 					
 					entityBody.Rotation = direction;
@@ -276,13 +276,13 @@ namespace AvatarPanic.Logic.Stage
 					{
 						Resize(GameGlobals.GrappleSize, false);
 						direction = MathHelper.PiOver2;
-						direction += ((diagonalParameters.side ? 1 : -1) * 0.4f);
-						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, 6.5f);
+						direction += ((diagonalParameters.side ? 1 : -1) * GameGlobals.DiagonalShotAperture);
+						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, GameGlobals.GrappleSpeed);
 
 						entityBody.Rotation = direction;
 						trailBody.Rotation = direction;
 
-						position.X += (diagonalParameters.side ? 1 : -1) * 0.3f;
+						position.X += (diagonalParameters.side ? 1 : -1) * GameGlobals.DiagonalShotDistance;
 						hasTrail = true;
 					}
 				}; break;
@@ -313,7 +313,7 @@ namespace AvatarPanic.Logic.Stage
 							}; break;
 						}
 						
-						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, 24.0f);
+						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, GameGlobals.MachinegunShotSpeed);
 						
 						entityBody.Rotation = direction;
 						trailBody.Rotation = direction;
@@ -328,9 +328,9 @@ namespace AvatarPanic.Logic.Stage
 					{
 						Resize(GameGlobals.ShotgunShotSize, true);
 						direction = 0;
-						direction = MathHelper.PiOver2 - (0.55f) + (shotgunParameters.index * (2.2f / 14f));
+						direction = MathHelper.PiOver2 - GameGlobals.ShotgunShotAperture + (shotgunParameters.index * (2.2f / 14f));
 						
-						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, 14.0f);
+						entityBody.LinearVelocity = GameMath.VectorFromAngle(direction, GameGlobals.ShotgunShotSpeed);
 
 						entityBody.Rotation = direction;
 						trailBody.Rotation = direction;
@@ -346,11 +346,11 @@ namespace AvatarPanic.Logic.Stage
 			
 			Init(position);
 
-			float offset = 1.5f;
+			float offset = GameGlobals.GrappleStartingPoint;
 			
 			if (type == GrappleTypes.Diagonal)
 			{
-				offset = 1.75f;
+				offset = GameGlobals.DiagonalGrappleStartingPoint;
 			}
 
 			entityBody.Position = position + offset * GameMath.VectorSetLength(entityBody.LinearVelocity, 1f);
@@ -416,7 +416,7 @@ namespace AvatarPanic.Logic.Stage
 				ResizeTrail();
 			}
 			
-			if (!collided && Stage.Timer.TimeSince(birthTime) > 10000)
+			if (!collided && Stage.Timer.TimeSince(birthTime) > GameGlobals.MaxGrappleDuration)
 			{
 				Collide();
 			}

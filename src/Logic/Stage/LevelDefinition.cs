@@ -285,7 +285,7 @@ namespace AvatarPanic.Logic.Stage
 
 			// This is the chance of any drop at all. The per-type weights above only choose which
 			// type drops.
-			level.powerUpChance = powerUpElement.ParseFloatAttribute("chance", 0.2f);
+			level.powerUpChance = powerUpElement.ParseFloatAttribute("chance", GameGlobals.DefaultPowerUpChance);
 
 			// Must run after every PowerUp entry has been added.
 			level.CalculateTotalPowerUpWeight();

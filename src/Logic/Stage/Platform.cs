@@ -80,12 +80,12 @@ namespace AvatarPanic.Logic.Stage
 			{
 				isBroken = true;
 				stage.RemovePlatform(this);
-				stage.GetScore(player, entityBody.Position, 300);
+				stage.GetScore(player, entityBody.Position, GameGlobals.PlatformBreakScore);
 				// A set drop always spawns; otherwise CheckSpawnPowerUp is called with 2.
 				if (platformData.HasDrop)
 					stage.SpawnPowerUp(platformData.position, platformData.DropType);
 				else
-					stage.CheckSpawnPowerUp(platformData.position, 2);
+					stage.CheckSpawnPowerUp(platformData.position, GameGlobals.PlatformDropChanceFactor);
 			}
 		}
 

@@ -346,7 +346,7 @@ namespace AvatarPanic.Logic.Stage
 				
 				Vector2 velocity = Vector2.Zero;
 				
-				if (isShooting && Stage.Timer.TimeSince(lastShotTime) >= 150)
+				if (isShooting && Stage.Timer.TimeSince(lastShotTime) >= GameGlobals.ShotPauseTime)
 				{
 					isShooting = false;
 				}
@@ -366,7 +366,7 @@ namespace AvatarPanic.Logic.Stage
 							goto case AirStates.Ground;
 						}
 						
-						velocity.Y = -12.0f;
+						velocity.Y = -GameGlobals.PlayerFallSpeed;
 						
 						if (CheckStairs(ref movement))
 						{
@@ -405,15 +405,15 @@ namespace AvatarPanic.Logic.Stage
 						{
 							if (movement.Y != 0)
 							{
-								velocity.Y = 4.0f * movement.Y;
+								velocity.Y = GameGlobals.StairSpeed * movement.Y;
 							}
 							else
 							{
 								if (movement.X != 0)
 								{
-									if (Position.Y > attachedStair.HighestHeight - 1)
+									if (Position.Y > attachedStair.HighestHeight - GameGlobals.StairOutThreshold)
 									{
-										SetPosition(new Microsoft.Xna.Framework.Vector2(Position.X, attachedStair.HighestHeight + 0.1f));
+										SetPosition(new Microsoft.Xna.Framework.Vector2(Position.X, attachedStair.HighestHeight + GameGlobals.StairThreshold));
 										airState = AirStates.Ground;
 									}
 									else
@@ -480,7 +480,7 @@ namespace AvatarPanic.Logic.Stage
 							goto case AirStates.Ground;
 						}
 
-						velocity.Y = -12.0f;
+						velocity.Y = -GameGlobals.PlayerFallSpeed;
 					}; break;
 
 					case AirStates.Ground:
@@ -513,12 +513,12 @@ namespace AvatarPanic.Logic.Stage
 				return true;
 			}
 
-			if (movement.Y < 0 && position.Y < attachedStair.LowestHeight + 0.1f)
+			if (movement.Y < 0 && position.Y < attachedStair.LowestHeight + GameGlobals.StairThreshold)
 			{
 				return true;
 			}
 
-			if (position.Y > attachedStair.HighestHeight + 0.1f)
+			if (position.Y > attachedStair.HighestHeight + GameGlobals.StairThreshold)
 			{
 				return true;
 			}
@@ -593,7 +593,7 @@ namespace AvatarPanic.Logic.Stage
 		private void SetInvulnerable()
 		{
 			isInvulnerable = true;
-			invulnerabilityTimeLeft = 3000;
+			invulnerabilityTimeLeft = GameGlobals.InvulnerabilityDuration;
 		}
 
 		public void DisableShooting()
@@ -610,7 +610,7 @@ namespace AvatarPanic.Logic.Stage
 			}
 
 			isShootingDisabled = true;
-			shootingDisabledEnd = Stage.Timer.TotalTime + 1500;
+			shootingDisabledEnd = Stage.Timer.TotalTime + GameGlobals.DisableShootingDuration;
 			Gamepad.Instance(owner).vibrateFor(0.5f, 0.5f, 250);
 		}
 
@@ -620,7 +620,7 @@ namespace AvatarPanic.Logic.Stage
 
 			if (movement.X != 0)
 			{
-				velocity = new Vector2(0.0f, velocity.Y) + movement.X * tangent * 6.0f;
+				velocity = new Vector2(0.0f, velocity.Y) + movement.X * tangent * GameGlobals.PlayerSpeed;
 			}
 			else
 			{
@@ -647,7 +647,7 @@ namespace AvatarPanic.Logic.Stage
 
 			if (overStair != null)
 			{
-				if (movement.Y < 0 && overStair.LowestHeight < this.Position.Y - 0.1f)
+				if (movement.Y < 0 && overStair.LowestHeight < this.Position.Y - GameGlobals.StairThreshold)
 				{
 					airState = AirStates.Stair;
 					entityBody.Position = new Microsoft.Xna.Framework.Vector2(overStair.Position.X, entityBody.Position.Y);

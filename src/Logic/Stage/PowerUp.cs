@@ -57,7 +57,7 @@ namespace AvatarPanic.Logic.Stage
         /// <summary>
         /// Lifetime is in the stage timer's units; 6000 at the start, reset by Init.
         /// </summary>
-        int timeLeft = 6000;
+        int timeLeft = GameGlobals.PowerUpDisappearTime;
         
         /// <summary>
         /// Contructor
@@ -96,7 +96,7 @@ namespace AvatarPanic.Logic.Stage
                 {
                     // A 300-unit grace period after spawn, or a dead player, makes the contact
                     // return false, so the player passes through without collecting.
-                    if (p.IsAlive && Stage.Timer.TimeSince(startTime) >= 300)
+                    if (p.IsAlive && Stage.Timer.TimeSince(startTime) >= GameGlobals.PowerUpPickUpTime)
                     {
                         // Set before the effects run so re-entrant collisions are ignored.
                         pickedUp = true;
@@ -126,74 +126,74 @@ namespace AvatarPanic.Logic.Stage
             {
                 case PowerUpTypes.WeaponDiagonalGrapple:
                     p.SwitchWeapon(Weapon.WeaponTypes.DiagonalGrapple);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.WeaponDoubleGrapple:
                     p.SwitchWeapon(Weapon.WeaponTypes.DoubleGrapple);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.WeaponDoubleHook:
                     p.SwitchWeapon(Weapon.WeaponTypes.DoubleHook);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.WeaponFastGrapple:
                     p.SwitchWeapon(Weapon.WeaponTypes.FastGrapple);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.WeaponHook:
                     p.SwitchWeapon(Weapon.WeaponTypes.Hook);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.WeaponMachinegun:
                     p.SwitchWeapon(Weapon.WeaponTypes.Machinegun);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.WeaponShotgun:
                     p.SwitchWeapon(Weapon.WeaponTypes.Shotgun);
-                    Stage.GetScore(p, Position, 500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_PickWeapon);
                     break;
 
                 case PowerUpTypes.Slowdown:
                     Stage.StartSlowdown();
-                    Stage.GetScore(p, Position, 750);
+                    Stage.GetScore(p, Position, GameGlobals.Score_Slowdown);
                     break;
 
                 case PowerUpTypes.StopTime:
                     Stage.StartStopTime(true);
-                    Stage.GetScore(p, Position, 750);
+                    Stage.GetScore(p, Position, GameGlobals.Score_StopTime);
                     break;
 
                 case PowerUpTypes.Shield:
                     p.SetShield();
-                    Stage.GetScore(p, Position, 750);
+                    Stage.GetScore(p, Position, GameGlobals.Score_Shield);
                     break;
 
                 case PowerUpTypes.ExtraLife:
                     p.GetExtraLife();
-                    Stage.GetScore(p, Position, 1000);
+                    Stage.GetScore(p, Position, GameGlobals.Score_ExtraLife);
                     break;
 
                 case PowerUpTypes.Dynamite:
                     Stage.Dynamite();
-                    Stage.GetScore(p, Position, 2000);
+                    Stage.GetScore(p, Position, GameGlobals.Score_Dynamite);
                     break;
 
                 case PowerUpTypes.Score_Small:
-                    Stage.GetScore(p, Position, 1500);
+                    Stage.GetScore(p, Position, GameGlobals.Score_Small);
                     break;
 
                 case PowerUpTypes.Score_Medium:
-                    Stage.GetScore(p, Position, 3000);
+                    Stage.GetScore(p, Position, GameGlobals.Score_Medium);
                     break;
 
                 case PowerUpTypes.Score_Big:
-                    Stage.GetScore(p, Position, 5000);
+                    Stage.GetScore(p, Position, GameGlobals.Score_Big);
                     break;
             }
 
@@ -210,8 +210,8 @@ namespace AvatarPanic.Logic.Stage
             powerUpType = pType;
             // Velocity is forced again each Update, so the pickup drifts at a constant speed and
             // ignores gravity and impulses.
-            entityBody.LinearVelocity = new Vector2(0, -4f);
-            timeLeft = 6000;
+            entityBody.LinearVelocity = new Vector2(0, -GameGlobals.PowerUpFallSpeed);
+            timeLeft = GameGlobals.PowerUpDisappearTime;
             // startTime must be set here for the pickup grace period to count from this spawn,
             // since the entity is reused.
             startTime = Stage.Timer.TotalTime;
@@ -220,7 +220,7 @@ namespace AvatarPanic.Logic.Stage
 
         public override void Update()
         {
-            entityBody.LinearVelocity = new Vector2(0, -4f);
+            entityBody.LinearVelocity = new Vector2(0, -GameGlobals.PowerUpFallSpeed);
 
             timeLeft -= Stage.Timer.LastInterval;
             // Clamped to 0 so TimeLeft never reports a negative value.

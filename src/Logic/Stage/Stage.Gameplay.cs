@@ -344,12 +344,12 @@ namespace AvatarPanic.Logic.Stage
 			}
 			else if (isSlowdown)
 			{
-				if (stageTimer.TimeSince(slowdownStartTime) > 8000)
+				if (stageTimer.TimeSince(slowdownStartTime) > GameGlobals.SlowdownDuration)
 				{
 					isSlowdown = false;
 				}
 
-				ballTimescale = (float)GameMath.Damping(ballTimescale, usualBallTimescale * 0.5f, 0.95f);
+				ballTimescale = (float)GameMath.Damping(ballTimescale, usualBallTimescale * GameGlobals.SlowdownFactor, 0.95f);
 			}
 			else
 			{
@@ -525,7 +525,7 @@ namespace AvatarPanic.Logic.Stage
 			if (!foundOne)
 				isClearStage = false;
 
-			nextDynamiteExplosion = stageTimer.TotalTime + 500;
+			nextDynamiteExplosion = stageTimer.TotalTime + GameGlobals.DynamiteInterval;
 		}
 		#endregion
 
@@ -569,7 +569,7 @@ namespace AvatarPanic.Logic.Stage
 		private void UpdatePlayerDied()
 		{
 			// Wait 2.5 seconds after player-died and resume
-			if (Timer.TimeSince(playerDiedTime) >= 2500)
+			if (Timer.TimeSince(playerDiedTime) >= GameGlobals.PlayerDiedDuration)
 			{
 				// This runs only once, because the state leaves PlayerDied either way, except when
 				// no players are alive, in which case the state stays PlayerDied and the event
@@ -581,7 +581,7 @@ namespace AvatarPanic.Logic.Stage
 					state = StageState.Playing;
 					// The survivors get 2000 ms of Stop Time as a grace period. Passing reset=true
 					// keeps a longer Stop Time that is already running.
-					StartStopTime(2000, true);
+					StartStopTime(GameGlobals.PlayerDiedStopTime, true);
 				}
 				else
 				{
@@ -597,7 +597,7 @@ namespace AvatarPanic.Logic.Stage
 		private void UpdateTimeOut()
 		{
 			// Wait 2.5 seconds after time-out and resume
-			if (Timer.TimeSince(timeOutTime) >= 2500)
+			if (Timer.TimeSince(timeOutTime) >= GameGlobals.TimeOutDuration)
 			{
 				// This fires on every tick after the 2500 ms wait until the state is changed from
 				// outside.
@@ -622,7 +622,7 @@ namespace AvatarPanic.Logic.Stage
 		/// Starts the stop time power-up for the given amount of time
 		/// </summary>
 		/// <param name="reset">Whether the time left should be reset to the given amount of time or extended by the amount of time given</param>
-		public void StartStopTime(bool reset) { StartStopTime(5000, reset); }
+		public void StartStopTime(bool reset) { StartStopTime(GameGlobals.StopTimeDuration, reset); }
 		/// <summary>
 		/// Starts the stop time power-up for the given amount of time
 		/// </summary>

@@ -79,7 +79,7 @@ namespace AvatarPanic.Logic.Stage
     {
       this.stage = stage;
       this.position = data.position;
-      this.size = new Vector2(1, data.Height);
+      this.size = new Vector2(GameGlobals.StairWidth, data.Height);
       this.stairData = data;
       InitPhysics(stage.World);
     }
@@ -96,18 +96,18 @@ namespace AvatarPanic.Logic.Stage
       this.entityBody.IgnoreGravity = true;
 
       FarseerPhysics.Common.Vertices vertices = new FarseerPhysics.Common.Vertices(4);
-      float scaleX = 1;
+      float scaleX = GameGlobals.StairWidth;
       float scaleY = this.stairData.Height;
       // The polygon is a strip 0.5 high hugging the stair's top edge. With Height 3, it spans y 1
       // to 1.5 from the centre.
       vertices.Add(new Vector2(-scaleX * 0.5f, scaleY * 0.5f));
-      vertices.Add(new Vector2(-scaleX * 0.5f, scaleY * 0.5f - 0.5f));
-      vertices.Add(new Vector2(+scaleX * 0.5f, scaleY * 0.5f - 0.5f));
+      vertices.Add(new Vector2(-scaleX * 0.5f, scaleY * 0.5f - GameGlobals.StairTopHeight));
+      vertices.Add(new Vector2(+scaleX * 0.5f, scaleY * 0.5f - GameGlobals.StairTopHeight));
       vertices.Add(new Vector2(+scaleX * 0.5f, scaleY * 0.5f));
 
       // Centre of that same strip in world space, used for overlap tests with players.
       this.topPosition = new Vector2(this.position.X, this.position.Y + scaleY * 0.5f - 0.25f);
-      this.topSize = new Vector2(scaleX, 0.5f);
+      this.topSize = new Vector2(scaleX, GameGlobals.StairTopHeight);
       this.entityFixture = FixtureFactory.CreatePolygon(vertices, 1, this.entityBody, this);
       this.entityFixture.CollisionFilter.CollisionCategories = Category.Cat6;
       if (this.stairData.solidTop)

@@ -100,7 +100,7 @@ namespace AvatarPanic.Items.Game.HUD {
             extraLivesScore.StringBuilder.Length = 0;
             // A run ends on no lives left or on reaching campaign level 50; CanRetry then chooses
             // between congratulations and game over.
-            if (cgd.PersistentData.Lives <= 0 || cg != null && cg.CurrentLevel >= 50) {
+            if (cgd.PersistentData.Lives <= 0 || cg != null && cg.CurrentLevel >= CampaignPersistentGameData.StageCount) {
                 if (!cgd.PersistentData.CanRetry) {
                     congratulationsSound.Start();
                     title.Text = "CONGRATULATIONS".Translate();

@@ -39,7 +39,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
         {
             Logic.Stage.Stage stage = base.DoLoadStage() as  Logic.Stage.Stage;
             // Balls run at 90% speed in the campaign.
-            stage.UsualBallTimescale = 0.9f;
+            stage.UsualBallTimescale = GameGlobals.Campaign_BallTimescale;
             stage.OnAllPlayersDead += new System.Action<Logic.Stage.Stage>(this.OnAllPlayersDead);
             stage.OnTimeOutEnd += new System.Action<Logic.Stage.Stage>(this.OnTimeOutEnd);
             stage.OnBallDestroyed += new System.Action<Stage.Stage, Stage.Ball>(stage_OnBallDestroyed);
@@ -116,7 +116,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
             // Remaining milliseconds are rounded up to whole seconds; for example 1500 ms gives 2
             // s, which is 140 points.
             int seconds = (this.Stage.TimeLeft + 999) / 1000;
-            this.timeScore = seconds * 70;
+            this.timeScore = seconds * GameGlobals.RemainingTimeScore;
             // The time bonus is added before LevelPassed, so it counts toward extra lives and, on
             // the last stage, toward the submitted score.
             this.persistentData.AddScore(this.timeScore);

@@ -31,7 +31,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
             get { return setup; }
         }
 
-        private int level = 0;
+        private int level = GameGlobals.CampaignInitialLevel;
 
         public int Level
         {
@@ -48,7 +48,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
         }
 
         public CampaignPersistentGameData(CampaignGameSetup config)
-            : base(config, 3)
+            : base(config, GameGlobals.CampaignInitialLives)
         {
             this.setup = config;
         }
@@ -72,7 +72,7 @@ namespace AvatarPanic.Logic.Mode.Campaign
             {
                 // Each remaining life is worth 100000 points at the end, so 3 lives give 300000,
                 // and this can itself trigger an extra life in AddScore.
-                this.livesScore = this.Lives * 100000;
+                this.livesScore = this.Lives * GameGlobals.ExtraLivesScore;
                 this.AddScore(this.livesScore);
 
                 // Only a positive score is submitted, once for each player in the setup.

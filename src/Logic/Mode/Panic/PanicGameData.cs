@@ -61,7 +61,7 @@ namespace AvatarPanic.Logic.Mode.Panic
         /// Every eleventh spawn is a bonus ball: the counter goes from 10 down to 0, and the spawn
         /// at 0 is the bonus one.
         /// </summary>
-        private int ballsToBonus = 10;
+        private int ballsToBonus = GameGlobals.Panic_BallsToBonus;
 
         private LevelDefinition.BallData standardBall, stoneBall, lightBall, floatingBall, evilBall, bonusBall;
 
@@ -302,7 +302,7 @@ namespace AvatarPanic.Logic.Mode.Panic
 
             if (ballsToBonus <= 0)
             {
-                ballsToBonus = 10;
+                ballsToBonus = GameGlobals.Panic_BallsToBonus;
                 // Above level 60 no size is set here, so the bonus ball keeps the default size of
                 // the spawn parameters.
                 if (level <= 30 )

@@ -43,7 +43,7 @@ namespace AvatarPanic.Logic.Mode.Panic
         /// The mode starts with 3 lives.
         /// </summary>
         public PanicPersistentGameData(PanicGameSetup config)
-            : base(config, 3)
+            : base(config, GameGlobals.PanicInitialLives)
         {
             setup = config;
         }

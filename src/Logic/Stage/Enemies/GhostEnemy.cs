@@ -111,7 +111,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                         {
                             // A ball is eaten at most once per second, and only while walking and
                             // only if it is not already hit or still appearing.
-                            if (!ball.IsHit && !ball.IsAppearing && this.Stage.Timer.TimeSince(lastChomp) > 1000)
+                            if (!ball.IsHit && !ball.IsAppearing && this.Stage.Timer.TimeSince(lastChomp) > GameGlobals.GhostChompInterval)
                             {
                                 lastChomp = this.Stage.Timer.TotalTime;
                                 // Passing no player means the eat awards points to no player.
@@ -140,7 +140,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                             case States.Hit:
                                 // A second hit within 500 ms of the first is ignored, so one
                                 // volley cannot both stun and arm the ghost.
-                                if (this.Stage.Timer.TimeSince(lastHit) > 500)
+                                if (this.Stage.Timer.TimeSince(lastHit) > GameGlobals.GhostMinHitInterval)
                                 {
                                     grapple.Collide();
                                     // The player whose weapon fired the grapple is stored so the
@@ -386,14 +386,14 @@ namespace AvatarPanic.Logic.Stage.Enemies
                 {
                     case States.Hit:
                         // Stun lasts 2000 ms and then the ghost walks again.
-                        if (this.Stage.Timer.TimeSince(lastHit) > 2000)
+                        if (this.Stage.Timer.TimeSince(lastHit) > GameGlobals.GhostHitRecoverTime)
                         {
                             state = States.Walking;
                         }
                         break;
 
                     case States.Countdown:
-                        if (this.Stage.Timer.TimeSince(countdownStart) > 2000)
+                        if (this.Stage.Timer.TimeSince(countdownStart) > GameGlobals.GhostExplodeCountdown)
                         {
                             Explode();
                         }
@@ -412,7 +412,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                             goto case AirStates.Ground;
                         }
                         // Falls at a constant speed, since gravity is ignored on this body.
-                        curSpeed.Y = -6;
+                        curSpeed.Y = -GameGlobals.GhostFallSpeed;
                         break;
                     case AirStates.Ground:
                         if (!IsOnGround)
@@ -464,13 +464,13 @@ namespace AvatarPanic.Logic.Stage.Enemies
                 // Distance to the ball's edge, not its centre: a radius-1 ball 4.5 away counts at
                 // 3.5, which is inside the blast.
                 float dist = Vector2.Distance(this.Position, ball.Position) - ball.Radius;
-                if (dist < 4)
+                if (dist < GameGlobals.GhostExplodeRadius)
                 {
                     // Balls hit by the blast are scored for the player who armed the ghost.
                     ball.Hit(attacker, true);
                 }
             }
-            this.Stage.GetScore(attacker, this.Position, 750);
+            this.Stage.GetScore(attacker, this.Position, GameGlobals.GhostKillScore);
             state = States.Dead;
             this.Stage.EnemyDie(this);
             this.Stage.RemoveEnemy(this);
@@ -484,11 +484,11 @@ namespace AvatarPanic.Logic.Stage.Enemies
             {
                 // Moves at speed 2 along the ground tangent, so the ghost follows slopes. Vertical
                 // velocity is kept.
-                velocity = new Vector2(0, velocity.Y) + tangent * 2f;
+                velocity = new Vector2(0, velocity.Y) + tangent * GameGlobals.GhostSpeed;
             }
             else if (movement.X < 0)
             {
-                velocity = new Vector2(0, velocity.Y) + -tangent * 2f;
+                velocity = new Vector2(0, velocity.Y) + -tangent * GameGlobals.GhostSpeed;
             }
             else
             {

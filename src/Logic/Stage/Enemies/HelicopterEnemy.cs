@@ -42,7 +42,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
         /// <summary>
         /// Hits 1 and 2 trigger fleeing; the hit that arrives with 1 remaining kills it.
         /// </summary>
-        int remainingHits = 3;
+        int remainingHits = GameGlobals.HelicopterHitPoints;
         long lastStateChange;
         States state = States.Staying;
         float speed;
@@ -135,7 +135,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                 target = CheckNextTarget();
                 state = States.Fleeing;
                 // Flees at a fixed speed of 6 toward a fresh random point.
-                entityBody.LinearVelocity = GameMath.VectorSetLength((target - Position), 6f);
+                entityBody.LinearVelocity = GameMath.VectorSetLength((target - Position), GameGlobals.HelicopterFleeSpeed);
                 lastStateChange = Stage.Timer.TotalTime;
                 remainingHits--;
             }
@@ -152,9 +152,9 @@ namespace AvatarPanic.Logic.Stage.Enemies
 
             Stage.EnemyDie(this);
             Stage.RemoveEnemy(this);
-            Stage.CheckSpawnPowerUp(Position, 1.5f);
+            Stage.CheckSpawnPowerUp(Position, GameGlobals.HelicopterDropChanceFactor);
             // Position is read after RemoveEnemy, so the body must still exist at that point.
-            Stage.GetScore(player, Position, 600);
+            Stage.GetScore(player, Position, GameGlobals.HelicopterKillScore);
         }
 
         public override void Update()
@@ -177,7 +177,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                             // Steering behaviour (seek)
                             if (dist > 2f)
                             {
-                                speed = 6f;
+                                speed = GameGlobals.HelicopterFleeSpeed;
                             }
                             else
                             {
@@ -206,7 +206,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                             {
                                 // Wandering cruises at up to 3 and slows to 0.75x distance inside
                                 // 4 units.
-                                speed = GameMath.Damping(speed, 3f, 0.92f);
+                                speed = GameMath.Damping(speed, GameGlobals.HelicopterSpeed, 0.92f);
                             }
                             else
                             {
@@ -221,7 +221,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                 case States.Staying:
                 case States.Resting:
                     // Rests 2000 ms after fleeing and stays 1000 ms after a normal flight.
-                    if (Stage.Timer.TimeSince(lastStateChange) > (state == States.Resting ? 2000 : 1000))
+                    if (Stage.Timer.TimeSince(lastStateChange) > (state == States.Resting ? GameGlobals.HelicopterRestTime : GameGlobals.HelicopterStayTime))
                     {
                         state = States.Flying;
                         target = CheckNextTarget();
@@ -248,7 +248,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                 target = new Vector2(GameMath.Random.NextFloat(size.X * 0.1f, size.X * 0.9f), GameMath.Random.NextFloat(size.Y * 0.1f, size.Y * 0.9f));
                 i++;
             }
-            while (Vector2.Distance(Position, target) < 5 && i < 5);
+            while (Vector2.Distance(Position, target) < GameGlobals.HelicopterMinTravelDistance && i < 5);
 
             return target;
         }

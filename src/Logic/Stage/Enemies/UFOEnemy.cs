@@ -103,7 +103,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                     // A ball only stuns the UFO while it is flying, and not again within 1500 of
                     // the last hit.
                     if (state == States.FollowingPath && !ball.IsHit &&
-                        !ball.IsAppearing && Stage.Timer.TimeSince(hitTime) > 1500)
+                        !ball.IsAppearing && Stage.Timer.TimeSince(hitTime) > GameGlobals.UFOHitInterval)
                     {
                         Hit();
                     }
@@ -130,7 +130,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
                             // Touching a live, vulnerable player always blocks shooting, but a
                             // stun needs the 1500 cooldown.
                             player.DisableShooting();
-                            if (Stage.Timer.TimeSince(hitTime) > 1500)
+                            if (Stage.Timer.TimeSince(hitTime) > GameGlobals.UFOHitInterval)
                             {
                                 Hit();
                             }
@@ -155,7 +155,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
         private void Die(Player player)
         {
             // Hit
-            Stage.GetScore(player, Position, 500);
+            Stage.GetScore(player, Position, GameGlobals.UFOKillScore);
 
             // Change state
             state = States.Dead;
@@ -166,7 +166,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
             if (parameters.dropItems)
             {
                 // With dropItems, a power-up spawn is tried with the value 5.
-                Stage.CheckSpawnPowerUp(Position, 5);
+                Stage.CheckSpawnPowerUp(Position, GameGlobals.UFODropChanceFactor);
             }
 
             // Event
@@ -213,12 +213,12 @@ namespace AvatarPanic.Logic.Stage.Enemies
                         }
                     }
                     // Speed is always 8, whatever the distance to the target.
-                    entityBody.LinearVelocity = GameMath.VectorSetLength(target - Position, 8f);
+                    entityBody.LinearVelocity = GameMath.VectorSetLength(target - Position, GameGlobals.UFOSpeed);
                     break;
                 case States.Hit:
                     // Stun lasts 350; the 1500 check in OnCollision stops a new hit right after it
                     // ends.
-                    if (Stage.Timer.TimeSince(hitTime) > 350)
+                    if (Stage.Timer.TimeSince(hitTime) > GameGlobals.UFOHitTime)
                     {
                         state = States.FollowingPath;
                     }

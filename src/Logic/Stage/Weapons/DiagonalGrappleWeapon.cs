@@ -61,7 +61,7 @@ namespace AvatarPanic.Logic.Stage.Weapons
         public override bool TryShoot()
         {
             // Prevent spamming
-            if (Player.Stage.Timer.TimeSince(lastShot) <= 50)
+            if (Player.Stage.Timer.TimeSince(lastShot) <= GameGlobals.ShotInterval)
                 return false;
 
             // Shoot

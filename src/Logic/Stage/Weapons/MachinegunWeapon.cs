@@ -40,7 +40,7 @@ namespace AvatarPanic.Logic.Stage.Weapons
         public override bool TryShoot()
         {
             // At most three volleys in flight, and at least 50 timer units between volleys.
-            if (this.Player.Stage.Timer.TimeSince(lastShot) > 50 && shotsData.Count < 3)
+            if (this.Player.Stage.Timer.TimeSince(lastShot) > GameGlobals.ShotInterval && shotsData.Count < 3)
             {
                 GrappleShotData shotData = new GrappleShotData();
                 FixedArray3<Grapple> grapples = new FixedArray3<Grapple>();

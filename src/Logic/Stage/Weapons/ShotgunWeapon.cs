@@ -37,7 +37,7 @@ namespace AvatarPanic.Logic.Stage.Weapons
         {
             // A new blast needs more than 750 time units since the last one and no earlier blast
             // still in flight, so only one blast exists at a time.
-            if (this.Player.Stage.Timer.TimeSince(this.lastShot) > 750 && this.shotsData.Count < 1)
+            if (this.Player.Stage.Timer.TimeSince(this.lastShot) > GameGlobals.ShotgunShotInterval && this.shotsData.Count < 1)
             {
                 GrappleShotData data = new GrappleShotData();
                 FixedArray8<Grapple> grapples = new FixedArray8<Grapple>(); //As we cannot do field initalization and constructor invocation for the grapple we have to use another array first

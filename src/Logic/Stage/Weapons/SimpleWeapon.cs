@@ -37,7 +37,7 @@ namespace AvatarPanic.Logic.Stage.Weapons
 		{			
 			// Uses the stage timer, so the cooldown follows stage time rather than wall-clock
 			// time.
-			if (Player.Stage.Timer.TimeSince(lastShot) > 50)
+			if (Player.Stage.Timer.TimeSince(lastShot) > GameGlobals.ShotInterval)
 			{				
 				if (Player.AliveShots < maxSimultaneousShots)
 				{
