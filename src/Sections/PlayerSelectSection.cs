@@ -23,7 +23,7 @@ namespace AvatarPanic.Sections
         PlayerSelect playerSelect;
 
         public PlayerSelectSection()
-            : base(14, new Layout("PlayerSelect", LanguageExtender.Translate("NEW_GAME"), ExtendedGameTemplate.Template))
+            : base(ID, new Layout("PlayerSelect", LanguageExtender.Translate("NEW_GAME"), ExtendedGameTemplate.Template))
         {
             playerSelect = new PlayerSelect(Layout);
             playerSelect.PlayerLevel = PlayerLevel.Player;
@@ -40,7 +40,7 @@ namespace AvatarPanic.Sections
 
         private bool playerSelect_OnCancel(PlayerSelect playerSelect)
         {
-            ((BaseGame)Global.Engine.Game).NextGameSectionId = 0;
+            ((BaseGame)Global.Engine.Game).NextGameSectionId = (int)Sections.MainMenu;
 
             return true;
         }
@@ -56,7 +56,7 @@ namespace AvatarPanic.Sections
             // Players are set before the game starts so the match begins with them; section 11
             // follows.
             GameManager.StartGame();
-            ((BaseGame)Global.Engine.Game).NextGameSectionId = 11;
+            ((BaseGame)Global.Engine.Game).NextGameSectionId = (int)Sections.Loading;
 
             return true;
         }

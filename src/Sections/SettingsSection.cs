@@ -27,7 +27,7 @@ namespace AvatarPanic.Sections
         private Selector p2pSelector;
 
         public SettingsSection()
-            : base(12, new Layout("", LanguageManager.Texts["SETTINGS_TITLE"], AvatarPanic.Template.ExtendedGameTemplate.Template))
+            : base(ID, new Layout("", LanguageManager.Texts["SETTINGS_TITLE"], AvatarPanic.Template.ExtendedGameTemplate.Template))
         {
             Group g = new Group(Layout);
             g.SetId("MainMenuGroup");
@@ -172,7 +172,7 @@ namespace AvatarPanic.Sections
             Config.GameConfig.SaveConfig();
 
             // Go back
-            ((Quasar.GameUtils.Game.BaseGame)Engine.Game).NextGameSectionId = 13;
+            ((Quasar.GameUtils.Game.BaseGame)Engine.Game).NextGameSectionId = (int)Sections.Extras;
         }
 
         public override void MainLoop()

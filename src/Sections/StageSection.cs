@@ -54,7 +54,7 @@ namespace AvatarPanic.Sections
         private bool guideCausedPause;
 
         public StageSection(Stage stage)
-            : base(10)
+            : base(ID)
         {
             // Saving stays off for the whole stage and is turned back on in Dispose.
             StorageManager.Instance.SaveEnabled = false;
@@ -298,15 +298,15 @@ namespace AvatarPanic.Sections
             switch (action)
             {
                 case HUDScene.EFinishAction.Exit:
-                    Engine.Game.NextGameSectionId = 0;
+                    Engine.Game.NextGameSectionId = (int)Sections.MainMenu;
                     break;
                 case HUDScene.EFinishAction.Retry:
                     var pdata = GameManager.PersistentData as CommonPersistentGameData;
                     pdata.Retry();
-                    Engine.Game.NextGameSectionId = 11;
+                    Engine.Game.NextGameSectionId = (int)Sections.Loading;
                     break;
                 case HUDScene.EFinishAction.NextLevel:
-                    Engine.Game.NextGameSectionId = 11;
+                    Engine.Game.NextGameSectionId = (int)Sections.Loading;
                     break;
             }
         }

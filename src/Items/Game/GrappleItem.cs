@@ -62,7 +62,7 @@ namespace AvatarPanic.Items.Game
 					addChild(trail);
 					// Body rotation is shifted by a quarter turn so the mesh points along the shot
 					// direction.
-					Transform.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, grapple.Body.Rotation - (float)(Math.PI/2.0f));
+					Transform.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, grapple.Body.Rotation - MathHelper.PiOver2);
 					break;
 
 				case Grapple.GrappleTypes.Hook:
@@ -100,7 +100,7 @@ namespace AvatarPanic.Items.Game
 					Mesh.FirstMaterial.Diffuse = trailColor;
 					Mesh.FirstMaterial.Texture = TextureManager.LoadTexture("Textures/Shots/TommyShotTex", true);
 
-					Transform.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, grapple.Body.Rotation - (float)(Math.PI / 2.0f));
+					Transform.Rotation = Quaternion.CreateFromAxisAngle(Vector3.UnitZ, grapple.Body.Rotation - MathHelper.PiOver2);
 					// Shots are scaled from the physics size: a size of 0.2 by 0.1 gives 0.3 by
 					// 0.3.
 					Transform.Scale = new Vector3(grapple.Size.X * 1.5f, grapple.Size.Y * 3, 1);

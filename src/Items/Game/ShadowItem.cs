@@ -39,7 +39,7 @@ namespace AvatarPanic.Items.Game {
         float RayCastCallback(Fixture fixture, Vector2 point, Vector2 normal, float fraction) {
             // Fixtures whose category bits share none of the mask bits are skipped; returning -1
             // tells the ray cast to ignore them and keep going.
-            if (((int)fixture.CollisionFilter.CollisionCategories & 81) == 0) {
+            if ((fixture.CollisionFilter.CollisionCategories & (Category.Cat1 | Category.Cat5 | Category.Cat7)) == 0) {
                 return -1;
             }
 
