@@ -32,10 +32,6 @@ namespace AvatarPanic.Scenes
 			Exit
 		}
 
-		/// <summary>
-		/// Items are created up front but added to the scene only when ShowResults or a
-		/// confirmation displays them.
-		/// </summary>
 		public const uint GameEndLingerTime = 4000;
 
 		public delegate void FinishConfirmation(EFinishAction action);
@@ -44,6 +40,10 @@ namespace AvatarPanic.Scenes
 		Stage stage;
 		ScoreNotifyItem scoreNotify;
 
+		/// <summary>
+		/// Items are created up front but added to the scene only when ShowResults or a
+		/// confirmation displays them.
+		/// </summary>
 		LevelPassedItem levelPassed;
 		GameOverItem gameOver;
 

@@ -83,7 +83,7 @@ namespace AvatarPanic.Scores
 		public override long CheckSum
 		{
 			// All integer division. For score 1000, two players, mode Panic (1) and level 3, the
-			// first term is 3003 * 3 / 7 = 1287. Level 0 makes that term zero.
+			// first term is 1003 * 3 / 7 = 429. Level 0 makes that term zero.
 			get { return (this.score + this.numPlayers + (int)this.mode) * this.level / 7 + this.When.Ticks / 13687124537 + this.Gamer.GetHashCode() / 4; }
 		}
 

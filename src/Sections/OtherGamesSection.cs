@@ -20,7 +20,7 @@ namespace AvatarPanic.Sections
         public OtherGamesSection(int previousSectionId)
             : base(previousSectionId, AvatarPanicGame.AntialiasPass)
         {
-            // Arguments after the translated description are two numbers, a year, another number,
+            // Arguments after the translated description are the month, the year, the price in points,
             // a key ending in _BA and four keys numbered 0 to 3; the keys are resolved by the base
             // class, so a typo surfaces there rather than here.
             otherGames.AddItem("Little Racers", 

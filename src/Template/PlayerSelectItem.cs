@@ -39,8 +39,8 @@ namespace AvatarPanic.Template
             {
                 PlayerItem item = new PlayerItem(playerSelect, (PlayerIndex)i);
 
-                // Panels are 256 wide with 32-pixel gaps, so slot 0 sits at x = -400 and slot 3 at
-                // x = 464, each step moving 288.
+                // Panels are 256 wide with 32-pixel gaps, so slot 0 sits at x = -432 and slot 3 at
+                // x = 432, each step moving 288.
                 item.Transform.Translation = new Vector3(-PlayerSelectItem.ITEM_WIDTH - PlayerSelectItem.ITEM_WIDTH / 2 - 16 + i * ITEM_WIDTH + (i-1) * 32, -24, 0);
 
                 this.addChild(item);

@@ -57,7 +57,7 @@ namespace AvatarPanic.Items.Game
                     this.cameraPos = Vector3.Lerp(new Vector3(cameraX, cameraY, 40), this.cameraPos, 0.965f);
                 }
 
-                // The look-at point moves 15% from the centre toward the players. The 1.5 lift is
+                // The look-at point moves 15% from the camera goal toward the players. The 1.5 lift is
                 // removed from its Y.
                 float targetX = cameraX + (average.X - cameraX) * 0.15f;
                 float targetY = cameraY - 1.5f + (average.Y - (cameraY - 1.5f)) * 0.15f;

@@ -95,7 +95,7 @@ namespace AvatarPanic.Logic.Stage
 		{
 			base.InitPhysics(world, size);
 			
-			/* main body */
+			/* trail body */
 			trailBody = BodyFactory.CreateBody(world, Microsoft.Xna.Framework.Vector2.Zero);
 			trailBody.FixedRotation = true;
 			trailBody.BodyType = BodyType.Dynamic;

@@ -13,8 +13,8 @@ namespace AvatarPanic.Logic.Stage
     class PowerUp : ReusableEntity
     {
         /// <summary>
-        /// The order of these values is used by nothing shown here; the switch matches them by
-        /// name.
+        /// LevelLogger saves these values as numbers, so their order must stay as it is; the switch
+        /// matches them by name.
         /// </summary>
         public enum PowerUpTypes
         {

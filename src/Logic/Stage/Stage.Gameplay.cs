@@ -79,7 +79,7 @@ namespace AvatarPanic.Logic.Stage
 
 			// Four 2-unit-thick walls sit just outside the level rectangle, centred 1 unit beyond
 			// each edge, so their inner faces lie exactly on the level edges. For example, a size
-			// of 20x10 gives a top wall centred at (10, -1) and a right wall centred at (21, 5).
+			// of 20x10 gives a bottom wall centred at (10, -1) and a right wall centred at (21, 5).
 			// Walls from an earlier load are removed first.
 			while (worldBody.FixtureList.Count > 0)
 				worldBody.FixtureList[0].Dispose();
@@ -841,7 +841,7 @@ namespace AvatarPanic.Logic.Stage
 		/// <param name="powerUpType">The type of the power-up</param>
 		public void SpawnPowerUp(Vector2 position, PowerUp.PowerUpTypes powerUpType)
 		{
-			// Only one extra life can drop per stage object.
+			// Once an extra life has been picked up on this stage, further ones drop as Score_Big.
 			if (powerUpType == PowerUp.PowerUpTypes.ExtraLife && gotExtraLife)
 				powerUpType = PowerUp.PowerUpTypes.Score_Big;
 

@@ -60,7 +60,7 @@ namespace AvatarPanic.Template.Controls
       {
         ProHighScoreEntry entry = new ProHighScoreEntry();
         // Positions are left aligned and scores, levels right aligned, matching the column headers
-        // set up below at the same x values.
+        // set up below at the same x values, except the score header at 230.
         entry.pos = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(-315, 185 - 24 * i), HorizontalAlignment.Left), 8, true);
         entry.score = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(245, 185 - 24 * i), HorizontalAlignment.Right), 40, true);
         entry.gamertag = new TextMesh(GameTemplate.StandardFont, new TextDrawProperties(1, new Vector2(-250, 185 - 24 * i), HorizontalAlignment.Left), 40);

@@ -119,7 +119,7 @@ namespace AvatarPanic.Logic.Mode.Panic
 
         /// <summary>
         /// Subtracting instead of zeroing carries any overshoot into the next level. The threshold
-        /// depends on player count, so more players need more kills per level.
+        /// is 15 balls whatever the player count.
         /// </summary>
         void stage_OnBallDestroyed(Stage.Stage arg1, Ball arg2)
         {
@@ -162,7 +162,7 @@ namespace AvatarPanic.Logic.Mode.Panic
         }
 
         /// <summary>
-        /// Fraction from 0 to 1 of the way to the next level. For example, 6 of 20 balls gives 0.3.
+        /// Fraction from 0 to 1 of the way to the next level. For example, 6 of 15 balls gives 0.4.
         /// </summary>
         public float LevelProgress
         {

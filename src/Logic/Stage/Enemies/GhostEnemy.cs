@@ -197,7 +197,7 @@ namespace AvatarPanic.Logic.Stage.Enemies
         }
 
         /// <summary>
-        /// Type 1 is a vertex feature and anything else a face feature. The indices refer to the
+        /// Type 1 is a face feature and anything else a vertex feature. The indices refer to the
         /// five-vertex outline, so a change to the outline needs a change here.
         /// </summary>
         private bool IsGroundFeature(byte type, byte index)
