@@ -189,7 +189,7 @@ namespace AvatarPanic.Template.Controls
           entry.level.StringBuilder.Length = 0;
           entry.level.StringBuilder.AppendNumber(score.Level);
           entry.score.StringBuilder.Length = 0;
-          entry.score.StringBuilder.AppendNumber(score.Score, AppendNumberOptions.AddThousandsSeparator);
+          entry.score.StringBuilder.AppendNumber(score.Score, AppendNumberOptions.HasThousandSeparator);
 
           // Local lists are all this console's scores, so none are highlighted. Other lists colour
           // the local players' entries in the title colour.

@@ -19,11 +19,7 @@ namespace Quasar.Global
         /// <summary>Pads with zeros up to the requested digit count.</summary>
         LeadingZero = 2,
         /// <summary>Groups thousands with "," (e.g. 1,234,567).</summary>
-        NumberGroup = 4,
-        /// <summary>Same as <see cref="NumberGroup"/>.</summary>
-        HasThousandSeparator = 4,
-        /// <summary>Same as <see cref="NumberGroup"/>.</summary>
-        AddThousandsSeparator = 4
+        HasThousandSeparator = 4
     }
 
     /// <summary>
@@ -67,7 +63,7 @@ namespace Quasar.Global
                 text = new string('0', digits - text.Length) + text;
             }
 
-            if ((options & AppendNumberOptions.NumberGroup) != 0 && text.Length > 3)
+            if ((options & AppendNumberOptions.HasThousandSeparator) != 0 && text.Length > 3)
             {
                 var grouped = new StringBuilder(text.Length + text.Length / 3);
                 int first = text.Length % 3;

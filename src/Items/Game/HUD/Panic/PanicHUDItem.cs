@@ -89,7 +89,7 @@ namespace AvatarPanic.Items.Game.HUD.Panic
             }
 
             this.scoreMesh.StringBuilder.Length = 0;
-            this.scoreMesh.StringBuilder.AppendNumber(pdata.PersistentData.ScoreManager.Score, AppendNumberOptions.NumberGroup);
+            this.scoreMesh.StringBuilder.AppendNumber(pdata.PersistentData.ScoreManager.Score, AppendNumberOptions.HasThousandSeparator);
             if (pdata.PersistentData.ScoreManager.Score != this.scoreValue)
             {
                 this.scoreMesh.Scale = 1.5f;
